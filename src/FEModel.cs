@@ -6,7 +6,6 @@ using System.Linq;
 using DNV.Sesam.SifApi;
 using DNV.Sesam.SifApi.Core;
 using DNV.Sesam.SifApi.IO;
-using DNV.Sesam.SifApi.CapacityModel;
 
 namespace SINReadAndProcessing
 {
@@ -247,6 +246,7 @@ namespace SINReadAndProcessing
             SECTType = new Dictionary<int, string>();
             SECTName = new Dictionary<int, string>();
             SECTSize = new Dictionary<int, double[]>();
+            Tools.CheckSectionType(_model, SECTType, SECTSize, SECTName, Console.Out);
 
 
             int NumMISOSEL;
@@ -293,6 +293,16 @@ namespace SINReadAndProcessing
                 SCONMESH = Tools.GetSCONMESH(listSCONMESH);
                 ISCON_ElmtList = Tools.GetISCON_ElmtList_Map(SCONCEPT, SCONMESH, out GChildParent);
                 ChildISCON_parent = GChildParent;
+                Elmt_ISCON_Map = Tools.GetElement_ISCON_Map(SCONCEPT, SCONMESH);
+                Elmt_ChildISCON_Map = Tools.GetElement_ChildISCON_Map(SCONCEPT, SCONMESH);
+                ISCONMemberEnds = new Dictionary<int, int[]>();
+                foreach (var concept in ISCON_ElmtList)
+                {
+                    int[] ends;
+                    bool flip;
+                    Tools.GetEndsofConceptBeam(concept.Key, SCONCEPT, SCONMESH, GELMT, out ends, out flip);
+                    ISCONMemberEnds.Add(concept.Key, ends);
+                }
             }
 
 
@@ -318,8 +328,6 @@ namespace SINReadAndProcessing
             NumTDRESREF = (int)_model.GetCount("TDRESREF");
             listTDRESREF = _model.ReadAll("TDRESREF", NumTDRESREF);
             // Starts empty so lookups work even when there are no TDRESREF records.
-            // ExtractBeamEndForces still tests this map for null, which cannot happen after this
-            // line.
             LCNameIRESMap = new Dictionary<string, int>();
             if (NumTDRESREF > 0)
             {
@@ -420,6 +428,7 @@ namespace SINReadAndProcessing
             // RVFORCES must be read before PopulateRVForces runs. Every force lookup that follows
             // goes through the index that method builds.
             var numRVFORCES = (int)_model.GetCount("RVFORCES");
+            NumRVFORCES = numRVFORCES;
             _model.SetFirstTimeReadAll("RVFORCES");
             listRVFORCES = _model.ReadAll("RVFORCES", numRVFORCES);
 
@@ -450,7 +459,7 @@ namespace SINReadAndProcessing
         public void ExtractBeamEndForces()
         {
             BeamEndForces = new Dictionary<string, ElementForces>();
-            if (LCNameIRESMap != null)
+            if (LCNameIRESMap.Count > 0)
             {
                 foreach (var ri in LCNameIRESMap)
                 {

@@ -803,6 +803,7 @@ namespace SINReadAndProcessing
             SetLogFile(logFile);
             int isErr = OpenSifModel(Folderpath, filename); //verifying .SIN /.FEM, read in ISIFile::table-of-content
             FEModel FEm = GetFEModel();
+            FEm.ExtractALLBeam15Forces();
             femodels.Add(fileIndex, FEm);
             Tools.PrintHeader(logFile);
             logFile.WriteLine("--- OpenSifModel finished... index: " + fileIndex.ToString());
@@ -1324,6 +1325,8 @@ namespace SINReadAndProcessing
             sif_data.Remove("RBLODCMB");
             table_of_contents.Remove("RVFORCES");
             sif_data.Remove("RVFORCES");
+            table_of_contents.Remove("TDRESREF");
+            sif_data.Remove("TDRESREF");
             //static related
             table_of_contents.Remove("RVNODDIS");
             sif_data.Remove("RVNODDIS");
@@ -1726,6 +1729,7 @@ namespace SINReadAndProcessing
                     int count = ngelmt;
                     IDataTypeTableLookUp<int> newToc_RVFORCES = DNV.Sesam.Sif.Decoder.DataTypeTableLookUpFactory.Create<int>(dataType, count, firstIndex, secondIndex, thirdIndex);
                     table_of_contents.Add(dataType, newToc_RVFORCES);
+                    Max_RVFORCES = lastRDRESREF;
                 }
             }
 
@@ -1766,6 +1770,8 @@ namespace SINReadAndProcessing
         {
             //This is for post-processing in (static) PRFE approach. In this post-processing strategy, the 1.00g eqk data is not needed. 
             Dictionary<int, double[,]> Newresults = new Dictionary<int, double[,]>();
+            LCNumber_IRES = _FEmodel.LCNumberIRESMap;
+            LCName_IRES = _FEmodel.LCNameIRESMap;
 
             int numBsell = _FEmodel.NumBSELL;
             if (numBsell > 0)

@@ -1779,9 +1779,8 @@ namespace SINReadAndProcessing
             // Forces at which position are required. find the element.
             double s0 = 0;
             double s1 = 0;
-            // A position equal to the full length (rpos = 1) matches no segment because of the
-            // strict < test. elpos then stays 0.
-            int elpos = 0;
+            // The far end (rpos = 1) falls in the last element.
+            int elpos = -1;
             double erpos = 0;
             int nels = ElementList.Count;
 
@@ -1792,7 +1791,7 @@ namespace SINReadAndProcessing
                     double el = ELength[e];
                     s0 = s1;
                     s1 = s0 + el;
-                    if ((rpos * tLength >= s0) && (rpos * tLength < s1))
+                    if ((rpos * tLength >= s0) && ((rpos * tLength < s1) || (e == nels - 1)))
                     {
                         elpos = ElementList[e];
                         double diff = rpos * tLength - s0;
@@ -1814,7 +1813,7 @@ namespace SINReadAndProcessing
                     double el = ELength[nels-e-1];
                     s0 = s1;
                     s1 = s0 + el;
-                    if ((rpos * tLength >= s0) && (rpos * tLength < s1))
+                    if ((rpos * tLength >= s0) && ((rpos * tLength < s1) || (e == nels - 1)))
                     {
                         elpos = ElementList[nels - e - 1];
                         double diff = rpos * tLength - s0;
