@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using Xunit;
+
+namespace SINReadAndProcessing.Tests
+{
+    public class BaseLoadTests
+    {
+        /// <summary>
+        /// 10 kN down at support J1 in case 1, and case 3 COMB1 = case 1 + case 2, a stored
+        /// combination with forces but no loads of its own.
+        /// </summary>
+        public static IEnumerable<string> CombinationCase
+        {
+            get
+            {
+                return new[]
+                {
+                    "BNLOAD 1 0 0 0 1 6 0 0 -10 0 0 0",
+                    "RDRESREF 7 3 1 3 100 0 0",
+                    "TDRESREF 4 3 0 0",
+                    "  COMB1",
+                    "RDRESCMB 10 3 0 2 1 1 0 2 1 0",
+                    "RVFORCES 23 3 1 1 15  -10 -30 0 0 0 0  -10 -30 0 0 0 -60  -10 -30 0 0 0 -120",
+                    "RVFORCES 23 3 2 2 15  0 0 -10 0 120 0  0 0 20 0 105 0  0 0 50 0 0 0",
+                    "RVFORCES 23 3 3 3 15  -50 0 0 0 0 0  -50 0 0 0 0 0  -50 0 0 0 0 0",
+                };
+            }
+        }
+
+        [Fact]
+        public void BaseLoadsSumTheSupportReactionsLessTheLoadsAtTheSupports()
+        {
+            StaticAnalysis analysis = Sample.Open(Sample.Copy(CombinationCase));
+            analysis.GetFEModel().ExtractALLBeam15Forces();
+
+            double[,] bsld = analysis.GetBSLD(false);
+
+            Assert.Equal(bsld, analysis.GetBSLD(true));
+            // 60 kN on the beam and 10 kN at J1; the reaction of 30 kN at J4, 6 m from the origin.
+            Sample.Equal(new double[] { 0, 0, 70, 0, -180, 0 }, Sample.Row(bsld, 1));
+            // 30 kN at J2, 4 m up.
+            Sample.Equal(new double[] { -30, 0, 0, 0, -120, 0 }, Sample.Row(bsld, 2));
+            Sample.Equal(new double[] { -30, 0, 70, 0, -300, 0 }, Sample.Row(bsld, 3));
+            double[,] maximum = analysis.GetMaxBaseLoad(bsld, 1, 3);
+            Sample.Equal(new double[] { -30, 0, 70, 0, -300, 0 }, Sample.Column(maximum, 0));
+            Sample.Equal(new double[] { 2, 0, 1, 0, 3, 0 }, Sample.Column(maximum, 1));
+        }
+
+        [Fact]
+        public void TimeSeriesOfLocalCasesAndTheirExtremes()
+        {
+            StaticAnalysis analysis = Sample.Open(Sample.Copy(GapTests.LocalCases));
+            analysis.GetFEModel().ExtractALLBeam15Forces();
+
+            double[,] values = analysis.GetTimeSeries_of_ForceComponent(1);
+
+            Sample.Equal(new double[6], Sample.Row(values, 1));
+            Sample.Equal(new double[] { 0, -30, 0, 0, 0, 0 }, Sample.Row(values, 3));
+            Sample.Equal(new double[] { 20, 0, 120, 30, 0, 0 }, Sample.Row(values, 4));
+            double[,] maximum = analysis.GetMaxComponent(values, 1, 4);
+            Sample.Equal(new double[] { 20, -30, 120, 30, 0, 0 }, Sample.Column(maximum, 0));
+            Sample.Equal(new double[] { 4, 3, 4, 4, 0, 0 }, Sample.Column(maximum, 1));
+            // The third target matches no case and falls back to the maximum's case; the fifth is zero.
+            int[,] extreme = analysis.FindExtremeRes(5, 2, values, new double[] { 20, -30, 999, 30, 0 }, maximum, new[] { 0.01, 0.01, 0.01, 0.01, 0.01 });
+            Assert.Equal(new int[,] { { 4, 0 }, { 0, 0 }, { 3, 1 }, { 0, 0 }, { 4, 2 }, { 0, 0 }, { 4, 3 }, { 0, 0 }, { 0, 4 }, { 0, 0 } }, extreme);
+
+            double[,] bsld = new double[5, 6];
+            for (int i = 0; i < 5; i++) for (int j = 0; j < 6; j++) bsld[i, j] = 1;
+            List<int>[] batches = analysis.SplitLoadCases(4, 3, ref bsld);
+            Assert.Equal(new[] { new List<int> { 3 }, new List<int> { 4 } }, batches);
+            Sample.Equal(new double[] { 1, 1, 1, 1, 1, 1 }, Sample.Row(bsld, 2));
+            Sample.Equal(new double[] { 1, 0, 0, 0, 0, 0 }, Sample.Row(bsld, 4));
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace SINReadAndProcessing.Tests
+{
+    public class ModelTests
+    {
+        [Fact]
+        public void OpenSifModelReadsTheSampleAndRefusesAMissingFile()
+        {
+            FEModel model = Sample.Open(Sample.SamplePath).GetFEModel();
+
+            Assert.Equal(new[] { 1, 2, 3 }, model.GELMT.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { 3, 15, 2, 4, 3 }, model.GELMT[3].Take(5));
+            Assert.Equal(new[] { 6.0, 0, 4 }, model.NODEXYZ[3]);
+            Assert.Equal(new List<int> { 1, 4 }, model.SupportNodes);
+            Assert.Equal(new Dictionary<string, int> { { "C1", 1 }, { "B1", 2 }, { "C2", 3 } }, model.Concept_Name_Id);
+            Assert.Equal(new List<int> { 2 }, model.ISCON_ElmtList[2]);
+            Assert.Equal(new Dictionary<string, int> { { "DEAD", 1 }, { "WIND", 2 } }, model.LCNameIRESMap);
+            Assert.Equal(new Dictionary<string, int> { { "LC1-DEAD", 1 }, { "LC2-WIND", 2 } }, model.LCNameTDLOAD);
+            Assert.Equal(new Dictionary<string, int> { { "J1", 1 }, { "J2", 2 }, { "J3", 3 }, { "J4", 4 } }, model.JointNodeMap);
+            Assert.Equal(6, model.NumRVFORCES);
+            Assert.Equal(new[] { "kN", "m", "Ton" }, new[] { model.GetForceUnitLabel(), model.GetLengthUnitLabel(), model.GetMassUnitLabel() });
+
+            var analysis = new StaticAnalysis();
+            analysis.SetLogFile(new StreamWriter(Stream.Null));
+            string missing = Path.Combine(Sample.NewFolder(), "missing.SIF");
+            Assert.NotEqual(0, analysis.OpenSifModel(Path.GetDirectoryName(missing), missing));
+        }
+
+        [Fact]
+        public void MemberForceListingShowsTheSelectedMembersAndCases()
+        {
+            FEModel model = Sample.Open(Sample.SamplePath).GetFEModel();
+            model.ExtractBeamEndForces();
+
+            string withMidpoint = Print(model, true);
+            Assert.Contains("      C1     WIND       J1   2.000000e+001  -3.000000e+001   0.000000e+000   0.000000e+000   0.000000e+000   0.000000e+000\n" +
+                            "      C1     WIND       J1   2.000000e+001  -3.000000e+001   0.000000e+000   0.000000e+000   0.000000e+000  -6.000000e+001\n" +
+                            "                        J2   2.000000e+001  -3.000000e+001   0.000000e+000   0.000000e+000   0.000000e+000  -1.200000e+002", withMidpoint);
+            Assert.Contains("FX(kN)", withMidpoint);
+            Assert.Contains("MZ(kN*m)", withMidpoint);
+            Assert.Matches(@"Member Name X9\s+do not exists\.", withMidpoint);
+            Assert.Matches(@"Resultcase NOPE\s+do not exists in BeamForces", withMidpoint);
+            Assert.DoesNotContain("-6.000000e+001", Print(model, false));
+
+            model.ExtractALLBeam15Forces();
+            Assert.Equal(-120, model.GetOneElementEndForces(1, 2)[5, 2]);
+            Assert.Equal(model.GetOneElementEndForces(1, 2), model.GetOneElmtForcesFromBeam15Forces(2, 1));
+        }
+
+        private static string Print(FEModel model, bool useMidpoint)
+        {
+            string file = Path.Combine(Sample.NewFolder(), "forces.LIS");
+            using (var listing = new StreamWriter(file))
+            {
+                model.PrintMemberForces(new List<string> { "C1", "X9" }, new List<string> { "WIND", "NOPE" }, useMidpoint, listing);
+            }
+            return File.ReadAllText(file);
+        }
+
+        [Fact]
+        public void LoadCaseListingNamesTheLoadCasesAndTheCombinations()
+        {
+            StaticAnalysis analysis = Sample.Open(Sample.Copy(BaseLoadTests.CombinationCase));
+            string file = Path.Combine(Sample.NewFolder(), "cases.LIS");
+
+            using (var listing = new StreamWriter(file))
+            {
+                analysis.PrintLCNames(listing);
+            }
+
+            string text = File.ReadAllText(file);
+            Assert.Contains("          Loadcase 1  LC1-DEAD", text);
+            Assert.Contains("          Loadcase 2  LC2-WIND", text);
+            Assert.Contains("          LoadComb 3  COMB1", text);
+        }
+
+        [Fact]
+        public void UnitLabelsOfAModelInNewtonAndMillimetre()
+        {
+            FEModel model = Sample.Open(Sample.Copy(new[] { "UNITS 1 0.001 1 1" })).GetFEModel();
+
+            Assert.Equal(new[] { "N", "mm", "1000 kg" }, new[] { model.GetForceUnitLabel(), model.GetLengthUnitLabel(), model.GetMassUnitLabel() });
+            Assert.Equal(1, model.SetUnitFactor(new double[] { 1, 1, 1000 }));
+            Assert.Equal(0, model.SetUnitFactor(new double[] { 1, 1, 0.01, 1000, 1 }));
+            Assert.Equal(new[] { "kN", "cm", "kN/cm*s^2" }, new[] { model.GetForceUnitLabel(), model.GetLengthUnitLabel(), model.GetMassUnitLabel() });
+        }
+    }
+}

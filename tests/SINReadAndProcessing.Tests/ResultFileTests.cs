@@ -1,0 +1,61 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace SINReadAndProcessing.Tests
+{
+    public class ResultFileTests
+    {
+        [Fact]
+        public void RewrittenResultFileReadsBackWithTheSameRecords()
+        {
+            string folder = Sample.NewFolder();
+            string sample = Path.Combine(folder, "frame.SIF");
+            File.Copy(Sample.SamplePath, sample);
+            var log = new StreamWriter(Stream.Null);
+
+            string rewritten = Tools.ReWriteResultFile(folder, sample, "rewritten.SIF", log);
+
+            var before = SinSifWrite.ReadModelData(folder, folder, sample, log).Value;
+            var after = SinSifWrite.ReadModelData(folder, folder, rewritten, log).Value;
+            Assert.Equal(before.Keys, after.Keys);
+            foreach (var type in before)
+            {
+                Assert.Equal(type.Value.Count, after[type.Key].Count);
+                foreach (var records in type.Value)
+                {
+                    // The writer adds IDENT and DATE once more.
+                    var again = after[type.Key][records.Key];
+                    Assert.Equal(type.Key == "IDENT" || type.Key == "DATE" ? 2 : 1, again.Count);
+                    Assert.Equal(records.Value[0].Data, again[0].Data);
+                    Assert.Equal(records.Value[0].TextList, again[0].TextList);
+                }
+            }
+            Assert.Equal(SinSifWrite.GetModelDate(folder, sample), SinSifWrite.GetModelDate(folder, rewritten));
+
+            // The round trip resolves the file name against the working directory.
+            string previous = Directory.GetCurrentDirectory();
+            try
+            {
+                Directory.SetCurrentDirectory(folder);
+                SinSifWrite.SifSinSinSifCompare(folder, "frame.SIF", "");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+            }
+            string[] lines = File.ReadAllLines(Path.Combine(folder, "frame.SIF_TestRoundTripSifSinSinSifCompare.txt"));
+            var ratios = lines.Where(l => l.StartsWith(" expectedBase / divisor ")).Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)).ToList();
+            Assert.True(ratios.Count > 100);
+            Assert.All(ratios, words => Assert.Equal(words[3], words[4]));
+            var mismatches = lines.Where(l => !l.StartsWith(" expectedBase / divisor ")).ToList();
+            Assert.Equal(new[]
+            {
+                "BEG TestRoundTripSifSinSinSifCompare",
+                "length of list of SIN read data is not equal to SIF read length -- sifLength = 1, sinLength = 2",
+                "length of list of SIN read data is not equal to SIF read length -- sifLength = 1, sinLength = 2",
+                "END TestRoundTripSifSinSinSifCompare",
+            }, mismatches);
+        }
+    }
+}
