@@ -41,16 +41,21 @@ namespace SINReadAndProcessing.Tests
         public void StaticCombinationAsFirstCallGivesTheFactoredSums()
         {
             StaticAnalysis analysis = Sample.Open(Sample.SamplePath);
-            var combination = new LoadCombination("ULS");
-            combination.LoadcaseFactor.Add("DEAD", 1.35);
-            combination.LoadcaseFactor.Add("WIND", 1.5);
 
             IDictionary<int, double[,]> result = analysis.CombineElementForces(
-                analysis.GetFEModel().GetALLElementForcesofResultcase(1), combination, "NAME");
+                analysis.GetFEModel().GetALLElementForcesofResultcase(1), Combination("ULS", 1.35, 1.5), "NAME");
 
             Sample.Equal(new[] { -10.5, -45, 0, 0, 0, -180 }, Sample.Column(result[1], 2));
             Sample.Equal(new[] { 0, 0, 1.35 * 30 + 1.5 * 20, 0, 0, 0 }, Sample.Column(result[2], 2));
             Sample.Equal(new[] { -70.5, 0, 0, 0, 0, 0 }, Sample.Column(result[3], 0));
+        }
+
+        private static LoadCombination Combination(string name, double dead, double wind)
+        {
+            var combination = new LoadCombination(name);
+            combination.LoadcaseFactor.Add("DEAD", dead);
+            combination.LoadcaseFactor.Add("WIND", wind);
+            return combination;
         }
 
         [Fact]
@@ -94,12 +99,8 @@ namespace SINReadAndProcessing.Tests
         public void NewResultFileHoldsTheCombinedForcesUnderTheCombinationNames()
         {
             StaticAnalysis analysis = Sample.Open(Sample.SamplePath);
-            var uls = new LoadCombination("ULS");
-            uls.LoadcaseFactor.Add("DEAD", 1.35);
-            uls.LoadcaseFactor.Add("WIND", 1.5);
-            var sls = new LoadCombination("SLS");
-            sls.LoadcaseFactor.Add("DEAD", 1.0);
-            sls.LoadcaseFactor.Add("WIND", 1.0);
+            LoadCombination uls = Combination("ULS", 1.35, 1.5);
+            LoadCombination sls = Combination("SLS", 1.0, 1.0);
             IDictionary<int, double[,]> characteristic = analysis.GetFEModel().GetALLElementForcesofResultcase(1);
             var forces = new List<ElementForces>
             {
