@@ -7,7 +7,6 @@ namespace DNV.Sesam.Sif.Decoder
 {
     public class DataTypeTableLookUp<T> : IDataTypeTableLookUp<T>
     {
-        public string Name { get; set; }
         public long Count { get; set; }
         public T FirstIndex { get; set; }
         public T SecndIndex { get; set; }
@@ -20,7 +19,6 @@ namespace DNV.Sesam.Sif.Decoder
         {
             return new DataTypeTableLookUp<T>
             {
-                Name = dataTypeName.Trim().ToUpperInvariant(),
                 Count = count,
                 FirstIndex = firstIndex,
                 SecndIndex = secndIndex,
