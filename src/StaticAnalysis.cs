@@ -417,14 +417,14 @@ namespace SINReadAndProcessing
                     {
                         BSLD[ires, j] = 0.0;
                     }
-                    // k counts every RDRESREF record, not only local cases, so a batch can hold
-                    // fewer than NBUF entries.
-                    if (k == NBUF)
-                    {
-                        k = 0;
-                        m++;
-                        Loadcases[m] = new List<int>();
-                    }
+                }
+                // k counts every RDRESREF record, not only local cases, so a batch can hold
+                // fewer than NBUF entries.
+                if (k == NBUF)
+                {
+                    k = 0;
+                    m++;
+                    Loadcases[m] = new List<int>();
                 }
             }
 
@@ -505,7 +505,7 @@ namespace SINReadAndProcessing
                                     sqrValue1 = 0.0;
                                     for (int j = 0; j < 3; j++)
                                     {
-                                        double value = Math.Sqrt(eltfor[4, j] * eltfor[4, j] + eltfor[5, j] * eltfor[5, j]); // find the max combination between Qy and Qz
+                                        double value = Math.Sqrt(eltfor[1, j] * eltfor[1, j] + eltfor[2, j] * eltfor[2, j]); // find the max combination between Qy and Qz
                                         if (Math.Abs(value) > Math.Abs(sqrValue1)) sqrValue1 = value;
                                     }
                                     values[ires, i - 1] = sqrValue1;
@@ -514,7 +514,7 @@ namespace SINReadAndProcessing
                                     sqrValue2 = 0.0;
                                     for (int j = 0; j < 3; j++)
                                     {
-                                        double value = Math.Sqrt(eltfor[1, j] * eltfor[1, j] + eltfor[2, j] * eltfor[2, j]); // find the max combination between My and Mz?
+                                        double value = Math.Sqrt(eltfor[4, j] * eltfor[4, j] + eltfor[5, j] * eltfor[5, j]); // find the max combination between My and Mz?
                                         if (Math.Abs(value) > Math.Abs(sqrValue2)) sqrValue2 = value;
                                     }
                                     values[ires, i - 1] = sqrValue2;
@@ -632,7 +632,7 @@ namespace SINReadAndProcessing
                                             sqrValue1 = 0.0;
                                             for (int j = 0; j < 3; j++)
                                             {
-                                                double value = Math.Sqrt(AllLC_sofforce_end[4, j] * AllLC_sofforce_end[4, j] + AllLC_sofforce_end[5, j] * AllLC_sofforce_end[5, j]); // find the max combination between Qy and Qz
+                                                double value = Math.Sqrt(AllLC_sofforce_end[1, j] * AllLC_sofforce_end[1, j] + AllLC_sofforce_end[2, j] * AllLC_sofforce_end[2, j]); // find the max combination between Qy and Qz
                                                 if (Math.Abs(value) > Math.Abs(sqrValue1)) sqrValue1 = value;
                                             }
                                             values_element[ires, i - 1] = sqrValue1;
@@ -641,7 +641,7 @@ namespace SINReadAndProcessing
                                             sqrValue2 = 0.0;
                                             for (int j = 0; j < 3; j++)
                                             {
-                                                double value = Math.Sqrt(AllLC_sofforce_end[1, j] * AllLC_sofforce_end[1, j] + AllLC_sofforce_end[2, j] * AllLC_sofforce_end[2, j]); // find the max combination between My and Mz?
+                                                double value = Math.Sqrt(AllLC_sofforce_end[4, j] * AllLC_sofforce_end[4, j] + AllLC_sofforce_end[5, j] * AllLC_sofforce_end[5, j]); // find the max combination between My and Mz?
                                                 if (Math.Abs(value) > Math.Abs(sqrValue2)) sqrValue2 = value;
                                             }
                                             values_element[ires, i - 1] = sqrValue2;
@@ -705,7 +705,7 @@ namespace SINReadAndProcessing
                                                 sqrValue1 = 0.0;
                                                 for (int j = 0; j < 3; j++)
                                                 {
-                                                    double value = Math.Sqrt(AllLC_sofforce_end[4, j] * AllLC_sofforce_end[4, j] + AllLC_sofforce_end[5, j] * AllLC_sofforce_end[5, j]); // find the max combination between Qy and Qz
+                                                    double value = Math.Sqrt(AllLC_sofforce_end[1, j] * AllLC_sofforce_end[1, j] + AllLC_sofforce_end[2, j] * AllLC_sofforce_end[2, j]); // find the max combination between Qy and Qz
                                                     if (Math.Abs(value) > Math.Abs(sqrValue1)) sqrValue1 = value;
                                                 }
                                                 values_element[ires, i - 1] = sqrValue1;
@@ -714,7 +714,7 @@ namespace SINReadAndProcessing
                                                 sqrValue2 = 0.0;
                                                 for (int j = 0; j < 3; j++)
                                                 {
-                                                    double value = Math.Sqrt(AllLC_sofforce_end[1, j] * AllLC_sofforce_end[1, j] + AllLC_sofforce_end[2, j] * AllLC_sofforce_end[2, j]); // find the max combination between My and Mz?
+                                                    double value = Math.Sqrt(AllLC_sofforce_end[4, j] * AllLC_sofforce_end[4, j] + AllLC_sofforce_end[5, j] * AllLC_sofforce_end[5, j]); // find the max combination between My and Mz?
                                                     if (Math.Abs(value) > Math.Abs(sqrValue2)) sqrValue2 = value;
                                                 }
                                                 values_element[ires, i - 1] = sqrValue2;

@@ -1270,10 +1270,10 @@ namespace SINReadAndProcessing
                     for (int k = 1; k <= i7; k += 1)
                     {
                         // Each scalar entry is read as a (type, index, value) triple starting just
-                        // after field 6. Note the stride of 1 used by the loop.
-                        int sindex = (int)dataVar[6 + k];
-                        int nindex = (int)dataVar[6 + k + 1];
-                        double val = dataVar[6 + k + 2];
+                        // after field 6.
+                        int sindex = (int)dataVar[3 * k + 4];
+                        int nindex = (int)dataVar[3 * k + 5];
+                        double val = dataVar[3 * k + 6];
                         if (sindex == 1)
                         {
                             if (!(ResFreqs.ContainsKey(key)))
@@ -1375,9 +1375,9 @@ namespace SINReadAndProcessing
                     }
                     for (int k = 1; k <= i7; k += 1)
                     {
-                        int sindex = (int)dataVar[6 + k];
-                        int nindex = (int)dataVar[6 + k + 1];
-                        double val = dataVar[6 + k + 2];
+                        int sindex = (int)dataVar[3 * k + 4];
+                        int nindex = (int)dataVar[3 * k + 5];
+                        double val = dataVar[3 * k + 6];
                         if (sindex == 2)
                         {
                             if (!(DynamicIRESTime.ContainsKey(key)))

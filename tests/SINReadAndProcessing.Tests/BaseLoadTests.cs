@@ -56,18 +56,19 @@ namespace SINReadAndProcessing.Tests
 
             Sample.Equal(new double[6], Sample.Row(values, 1));
             Sample.Equal(new double[] { 0, -30, 0, 0, 0, 0 }, Sample.Row(values, 3));
-            Sample.Equal(new double[] { 20, 0, 120, 30, 0, 0 }, Sample.Row(values, 4));
+            Sample.Equal(new double[] { 20, 0, 30, 120, 0, 0 }, Sample.Row(values, 4));
             double[,] maximum = analysis.GetMaxComponent(values, 1, 4);
-            Sample.Equal(new double[] { 20, -30, 120, 30, 0, 0 }, Sample.Column(maximum, 0));
+            Sample.Equal(new double[] { 20, -30, 30, 120, 0, 0 }, Sample.Column(maximum, 0));
             Sample.Equal(new double[] { 4, 3, 4, 4, 0, 0 }, Sample.Column(maximum, 1));
             // The third target matches no case and falls back to the maximum's case; the fifth is zero.
-            int[,] extreme = analysis.FindExtremeRes(5, 2, values, new double[] { 20, -30, 999, 30, 0 }, maximum, new[] { 0.01, 0.01, 0.01, 0.01, 0.01 });
+            int[,] extreme = analysis.FindExtremeRes(5, 2, values, new double[] { 20, -30, 999, 120, 0 }, maximum, new[] { 0.01, 0.01, 0.01, 0.01, 0.01 });
             Assert.Equal(new int[,] { { 4, 0 }, { 0, 0 }, { 3, 1 }, { 0, 0 }, { 4, 2 }, { 0, 0 }, { 4, 3 }, { 0, 0 }, { 0, 4 }, { 0, 0 } }, extreme);
 
             double[,] bsld = new double[5, 6];
             for (int i = 0; i < 5; i++) for (int j = 0; j < 6; j++) bsld[i, j] = 1;
-            List<int>[] batches = analysis.SplitLoadCases(4, 3, ref bsld);
-            Assert.Equal(new[] { new List<int> { 3 }, new List<int> { 4 } }, batches);
+            // Batches of two records: the two static cases, then the two local ones, then none.
+            List<int>[] batches = analysis.SplitLoadCases(4, 2, ref bsld);
+            Assert.Equal(new[] { new List<int>(), new List<int> { 3, 4 }, new List<int>() }, batches);
             Sample.Equal(new double[] { 1, 1, 1, 1, 1, 1 }, Sample.Row(bsld, 2));
             Sample.Equal(new double[] { 1, 0, 0, 0, 0, 0 }, Sample.Row(bsld, 4));
         }

@@ -72,10 +72,10 @@ namespace SINReadAndProcessing.Tests
                 new StreamWriter(Stream.Null), ref maximumForces, ref valuesForces, ref valuesBSLD, ref maximumBSLD, ref models);
 
             // Element 1 in case 3 (the dead load) and case 4 (the wind load): tension, compression,
-            // the moment and the shear resultants, torque.
+            // the shear and the moment resultants, torque.
             Sample.Equal(new double[] { 0, -30, 0, 0, 0, 0 }, Sample.Row(valuesForces[1][7], 3));
-            Sample.Equal(new double[] { 20, 0, 120, 30, 0, 0 }, Sample.Row(valuesForces[1][7], 4));
-            Sample.Equal(new double[] { 20, -30, 120, 30, 0, 0 }, Sample.Column(maximumForces[1][7], 0));
+            Sample.Equal(new double[] { 20, 0, 30, 120, 0, 0 }, Sample.Row(valuesForces[1][7], 4));
+            Sample.Equal(new double[] { 20, -30, 30, 120, 0, 0 }, Sample.Column(maximumForces[1][7], 0));
             Sample.Equal(new double[] { 4, 3, 4, 4, 3, 3 }, Sample.Column(maximumForces[1][7], 1));
             Sample.Equal(new double[] { 0, 0, 60, 0, -180, 0 }, Sample.Row(valuesBSLD[7], 3));
             Sample.Equal(new double[] { -30, 0, 0, 0, -120, 0 }, Sample.Row(valuesBSLD[7], 4));

@@ -10,11 +10,13 @@ namespace SINReadAndProcessing.Tests
         [Fact]
         public void ModalDataOfEigenmodeCases()
         {
-            // Modes 1 and 2 (cases 3 and 4) at 2.5 and 7 Hz, with load factors, mass sums and shapes.
+            // Modes 1 and 2 (cases 3 and 4) at 2.5 and 7 Hz, each after a period triple, with load
+            // factors, mass sums and shapes; local case 5 at time 0.1, after a frequency triple.
             string path = Sample.Copy(new[]
             {
-                "RDRESREF 10 3 1 3 1 0 1 1 1 2.5",
-                "RDRESREF 10 4 1 4 1 0 1 1 2 7.0",
+                "RDRESREF 13 3 1 3 1 0 2 2 1 0.4 1 1 2.5",
+                "RDRESREF 13 4 1 4 1 0 2 2 2 0.1429 1 2 7.0",
+                "RDRESREF 13 5 1 5 3 0 2 1 1 9 2 1 0.1",
                 "RDNODRES 9 1 6 1 2 3 4 5 6",
                 "RDMLFACT 9 1 1 0.6 0.1 0.2 0 0 0.05",
                 "RDMLFACT 9 2 1 0.3 0.5 0.1 0 0.02 0",
@@ -26,6 +28,7 @@ namespace SINReadAndProcessing.Tests
 
             Assert.Equal(new[] { 2.5, 7.0 }, new[] { model.EigenFrqTable[0], model.EigenFrqTable[1] });
             Assert.Equal(new[] { 3, 4 }, new[] { model.ModeIresMap[0], model.ModeIresMap[1] });
+            Assert.Equal(0.1, Assert.Single(model.IresTimeMap).Value);
             Assert.Equal(new double[,] { { 0.6, 0.1, 0.2, 0, 0, 0.05 }, { 0.3, 0.5, 0.1, 0, 0.02, 0 } }, model.ModalLoadFactor);
             Assert.Equal(new[] { 3, 0, 2.5 }, model.Coord_MassCenter);
             Assert.Equal(new[] { 12, 12.5, 11 }, model.MassSum_XYZ);
