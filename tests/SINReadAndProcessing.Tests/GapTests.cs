@@ -124,12 +124,7 @@ namespace SINReadAndProcessing.Tests
         private static string Listing(FEModel model, string resultCase)
         {
             model.ExtractBeamEndForces();
-            string file = Path.Combine(Sample.NewFolder(), "forces.LIS");
-            using (var listing = new StreamWriter(file))
-            {
-                model.PrintMemberForces(new List<string> { "C1" }, new List<string> { resultCase }, false, listing);
-            }
-            return File.ReadAllText(file);
+            return Sample.Listing(model, new List<string> { "C1" }, new List<string> { resultCase }, false);
         }
 
         [Fact]

@@ -53,12 +53,7 @@ namespace SINReadAndProcessing.Tests
 
         private static string Print(FEModel model, bool useMidpoint)
         {
-            string file = Path.Combine(Sample.NewFolder(), "forces.LIS");
-            using (var listing = new StreamWriter(file))
-            {
-                model.PrintMemberForces(new List<string> { "C1", "X9" }, new List<string> { "WIND", "NOPE" }, useMidpoint, listing);
-            }
-            return File.ReadAllText(file);
+            return Sample.Listing(model, new List<string> { "C1", "X9" }, new List<string> { "WIND", "NOPE" }, useMidpoint);
         }
 
         [Fact]

@@ -61,6 +61,19 @@ namespace SINReadAndProcessing.Tests
             return analysis;
         }
 
+        /// <summary>
+        /// The member force listing of the given members and result cases, as written to a file.
+        /// </summary>
+        public static string Listing(FEModel model, List<string> members, List<string> resultCases, bool useMidpoint)
+        {
+            string file = Path.Combine(NewFolder(), "forces.LIS");
+            using (var listing = new StreamWriter(file))
+            {
+                model.PrintMemberForces(members, resultCases, useMidpoint, listing);
+            }
+            return File.ReadAllText(file);
+        }
+
         public static void Equal(double[] expected, double[] actual)
         {
             Assert.Equal(expected.Length, actual.Length);
