@@ -261,8 +261,9 @@ namespace SINReadAndProcessing
             NumTDCONSC = (int)_model.GetCount("TDSCONC ");
             _model.SetFirstTimeReadAll("TDSCONC ");
             listTDSCONC = _model.ReadAll("TDSCONC ", NumTDCONSC);
-            // Concept_Name_Id and Concept_Id_Name stay null when there are no TDSCONC records.
-            // PrintMemberForces uses them without a null check.
+            // Concept_Id_Name stays null when there are no TDSCONC records. Concept_Name_Id starts
+            // empty so that PrintMemberForces finds no member instead of failing.
+            Concept_Name_Id = new Dictionary<string, int>();
             if (NumTDCONSC > 0)
             {
                 IDictionary<string, int> ConceptNameIDMap;
@@ -286,7 +287,8 @@ namespace SINReadAndProcessing
             listSCONMESH = _model.ReadAll("SCONMESH", NumSCONMESH);
 
             // ISCON_ElmtList is built only when both SCONCEPT and SCONMESH records exist. If
-            // either is missing it stays null.
+            // either is missing it stays empty.
+            ISCON_ElmtList = new Dictionary<int, List<int>>();
             if (NumSCONCEPT > 0 && NumSCONMESH > 0)
             {
                 SCONCEPT = Tools.GetSCONC(listSCONCEPT);
@@ -587,13 +589,14 @@ namespace SINReadAndProcessing
             Dictionary<int, double[]> rdpoints = new Dictionary<int, double[]>();
             int nip = 0;
 
-            Tools.GetRDPOINTSdata(listRDPOINTS, IELNO, rdpoints, nip);
+            Tools.GetRDPOINTSdata(listRDPOINTS, IELNO, rdpoints, out nip);
             int numofElmtsegm = rdpoints.Count;
 
             int retval = 0;
             int pointer = nip;
 
-            // An element with no RDPOINTS entry has no result points, so null is returned.
+            // An element with no RDPOINTS entry has no result points, and one with no RVFORCES
+            // record for IRES has no forces, so null is returned for both.
             // GetALLElementForcesofResultcase then skips that element.
             if (numofElmtsegm == 0) return null;
 
@@ -601,6 +604,7 @@ namespace SINReadAndProcessing
             // index must be filled before this is called. The number of RDPOINTS segments tells
             // GetFORCES how many point blocks to read.
             var Points = Tools.GetFORCES(rvForcesSortedByElementAndRC, IRES, IELNO, retval, numofElmtsegm, out pointer);
+            if (pointer < 0) return null;
 
             // Point blocks 1, 2 and 3 become columns 0, 1 and 2 of the result. PrintMemberForces
             // prints column 0 as the first end, column 1 as the midpoint and column 2 as the
@@ -658,7 +662,7 @@ namespace SINReadAndProcessing
 
             Dictionary<int, double[]> rdpoints = new Dictionary<int, double[]>();
             int nip = 0;
-            Tools.GetRDPOINTSdata(listRDPOINTS, IELNO, rdpoints, nip);
+            Tools.GetRDPOINTSdata(listRDPOINTS, IELNO, rdpoints, out nip);
             int numofElmtsegm = rdpoints.Count;
 
             int retval = 0;
@@ -1342,7 +1346,7 @@ namespace SINReadAndProcessing
                 var bcinfo = Nodes.Value;
                 bool supportNode = false;
                 for (int i = 1; i <= 6; i++)
-                    if (bcinfo[i] > -0.001) supportNode = true;
+                    if (bcinfo[i] > 0.001) supportNode = true;
                 for (int i = 1; i <= 6; i++)
                     if (bcinfo[i] == 3 || bcinfo[i] == 4) supportNode = false;
                 if (supportNode)

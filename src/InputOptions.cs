@@ -100,13 +100,13 @@ namespace SINReadAndProcessing
 
         /// <summary>
         /// Reads the file, splits it into commands and applies them. Returns 1 if the file cannot
-        /// be read and 0 otherwise.
+        /// be read or holds no command, and 0 otherwise.
         /// </summary>
         public int Process()
         {
 
             List<string> words = Receiving_command_words(InputFileName);
-            if (words == null)
+            if (words == null || words.Count == 0)
             {
                 Console.WriteLine("*** Error - Inputfile reading.");
                 return 1;
@@ -411,7 +411,7 @@ namespace SINReadAndProcessing
                         double dampingconstant = 0.0;
                         string dampname = commandWords[2];
                         // Only a value directly after "CONSTANT" is taken, so "CONSTANT" must not
-                        // be the last word.
+                        // be the last word. A repeated name keeps its first constant.
                         for (int i = 3; i < commandWords.Count;i++)
                         {
                             if (commandWords[i] == "CONSTANT")
@@ -422,7 +422,7 @@ namespace SINReadAndProcessing
                                     {
                                         if (debug) logFile.WriteLine(" DAMPING-FUNCTION constant error ");
                                     }
-                                    else DampingConstants.Add(dampname.ToUpper().Trim(), dampingconstant);
+                                    else if (DampingConstants.ContainsKey(dampname.ToUpper().Trim()) == false) DampingConstants.Add(dampname.ToUpper().Trim(), dampingconstant);
                                 }
                             }
                         }

@@ -37,15 +37,13 @@ namespace SINReadAndProcessing
             try
             {
                 logFile.WriteLine("BEG TestRoundTripSifSinSinSifCompare");
-                string[] modelInfo = GetModelDate(workFolder, fileName);
-                // The existence check inside ReadModelData uses the file name exactly as passed,
-                // resolved against the current directory. The input folder only decides where the
-                // temporary folder goes.
-                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSifData = ReadModelData(Path.Combine(workFolder, path), workFolder, fileName, logFile);
-                // WriteSinFile returns a full path with a random part. Only its file name is
-                // passed on, so the read-back is resolved through the same rule as the first read.
+                string[] modelInfo = GetModelDate(workFolder, Path.Combine(workFolder, fileName));
+                // The file name is resolved against the work folder, like the log file. The input
+                // folder only decides where the temporary folder goes.
+                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSifData = ReadModelData(Path.Combine(workFolder, path), workFolder, Path.Combine(workFolder, fileName), logFile);
+                // WriteSinFile returns a full path with a random part, which is read back as is.
                 string sfile = WriteSinFile(workFolder, fileName, listOfSifData.Key, listOfSifData.Value, modelInfo);
-                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSinData = ReadModelData(workFolder, workFolder, Path.GetFileName(sfile), logFile);
+                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSinData = ReadModelData(workFolder, workFolder, sfile, logFile);
                 // Compare expects both reads to have succeeded. A default result has null
                 // dictionaries, and the resulting exception is logged by the catch below.
                 Compare(listOfSifData, listOfSinData, logFile);
@@ -175,7 +173,7 @@ namespace SINReadAndProcessing
             bool writeSifFile = false)
         {
             FileInfo fileAdapter = new FileInfo(Path.Combine(outputFolder, fileName));
-            string name = (fileAdapter.Name).Replace(fileAdapter.Extension, "");
+            string name = Path.GetFileNameWithoutExtension(fileAdapter.Name);
             // The random file name makes every output file new, so the model file and earlier
             // outputs are never overwritten. The buffer constant only becomes part of the name.
             string sinModelFileBuffName = Path.Combine(outputFolder, name + MaxNumberOfSetsInBuffer.ToString(CultureInfo.InvariantCulture) + Path.GetRandomFileName() + ".SIN");
@@ -247,27 +245,32 @@ namespace SINReadAndProcessing
             {
                 int missing = 0;
                 string fileNameAndEXT = fileName;
-                // The temporary folder holds the reader's converted files. It is deleted only
-                // after the using block has disposed the reader. If an exception escapes before
-                // that, the folder stays on disk.
+                // The temporary folder holds the reader's converted files. It is deleted after
+                // the using block has disposed the reader, also when an exception escapes.
                 var tempFolder = Tools.GetTmpFolderName(inputFolder, "_mod_tmp");
 
                 // Create a directory on the file system to store the converted and processed data files
                 Directory.CreateDirectory(tempFolder);
                 KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSifModelData = default;
 
-                using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempFolder, fileNameAndEXT))
+                try
                 {
-                    // Any missing item reported by CreateModel leaves the result at default, with
-                    // both dictionaries null.
-                    missing = sifModelFileAdapter.CreateModel();
-                    if (missing == 0)
+                    using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempFolder, fileNameAndEXT))
                     {
-                        listOfSifModelData = HandleModelData(sifModelFileAdapter, streamWriter);
+                        // Any missing item reported by CreateModel leaves the result at default, with
+                        // both dictionaries null.
+                        missing = sifModelFileAdapter.CreateModel();
+                        if (missing == 0)
+                        {
+                            listOfSifModelData = HandleModelData(sifModelFileAdapter, streamWriter);
+                        }
                     }
                 }
-                // delete all temporary / file system resident data files
-                Directory.Delete(tempFolder, true);
+                finally
+                {
+                    // delete all temporary / file system resident data files
+                    Directory.Delete(tempFolder, true);
+                }
 
                 return listOfSifModelData;
             }
@@ -410,15 +413,17 @@ namespace SINReadAndProcessing
                         // The padded eight-character card name is used for the read calls.
                         sifModelFileAdapter.SetFirstTimeReadAll("DATE    ");
                         List<ISifData> data = sifModelFileAdapter.ReadAll("DATE    ", count);
+                        bool found = false;
                         foreach (var sifData in data)
                         {
                             var list = sifData.TextList;
                             for (var i = 0; i < list.Count; i++)
                             {
                                 // Only a line containing both markers is parsed. Any other line
-                                // sets the fallback values, so the fallback remains whenever no
-                                // matching line is found. A matching line ends the scan of the
-                                // current record only, and later DATE records are still examined.
+                                // sets the fallback values until a matching line is found, so the
+                                // fallback remains whenever none is. A matching line ends the scan
+                                // of the current record only, and later DATE records are still
+                                // examined.
                                 if (list[i].Contains("PROGRAM:") && list[i].Contains("GeniE"))
                                 {
                                     // PROGRAM....SESAM GeniE 8.11 ,VERSION: 1.0.0.1 ,30-JUL-2024....
@@ -440,9 +445,10 @@ namespace SINReadAndProcessing
                                             modelInfo[2] = listOfItems[j + 2];
                                         }
                                     }
+                                    found = true;
                                     break;
                                 }
-                                else
+                                else if (!found)
                                 {
                                     modelInfo[0] = "SESAM GeniE";
                                     modelInfo[1] = "V8.11-00";

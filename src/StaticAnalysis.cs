@@ -42,21 +42,27 @@ namespace SINReadAndProcessing
             System.IO.Directory.CreateDirectory(tmpFolder);
 
             //copy file into the temp file, so that the source file is not affected
-            using (ISifDataReader reader = SesamDataFactory.CreateReader(tmpFolder, SiFilename))
+            try
             {
-                err = reader.CreateModel();
-                if (err != 0 || reader == null)
+                using (ISifDataReader reader = SesamDataFactory.CreateReader(tmpFolder, SiFilename))
                 {
-                    Console.WriteLine(" *** Error -  Error at reading Static_R1.SIN =" + err);
-                    logFile.WriteLine(" *** Error -  Error at reading Static_R1.SIN =" + err);
-                }
-                else
-                {
-                }
+                    err = reader.CreateModel();
+                    if (err != 0 || reader == null)
+                    {
+                        Console.WriteLine(" *** Error -  Error at reading Static_R1.SIN =" + err);
+                        logFile.WriteLine(" *** Error -  Error at reading Static_R1.SIN =" + err);
+                    }
+                    else
+                    {
+                    }
 
-                _FEmodel = new FEModel(reader);
+                    _FEmodel = new FEModel(reader);
+                }
             }
-            System.IO.Directory.Delete(tmpFolder, true);// whether to save or delete the temorary folder
+            finally
+            {
+                System.IO.Directory.Delete(tmpFolder, true);// whether to save or delete the temorary folder
+            }
 
             return err;
         }
@@ -595,6 +601,7 @@ namespace SINReadAndProcessing
                         foreach (int elmt in elements)
                         {
                             double[,] AllLC_sofforce_end = _FEmodel.GetIELNOEndForcesFromlistRVFORCES(elmt, ires);
+                            if (AllLC_sofforce_end == null) AllLC_sofforce_end = new double[6, 3]; // no forces stored: zero
 
                             // ii counts local cases inside the range. The first such case creates
                             // the arrays and the maxima; later cases only update them. Whatever
@@ -1042,9 +1049,9 @@ namespace SINReadAndProcessing
 
             if (parallel) //not faster for small loadcases! ( relative to static analysis ??)
             {
-                // Parallel writes are safe only because each ires fills its own row. The debug log
-                // lines may come out interleaved.
-                Parallel.ForEach(LoadCaseTimeSeries,
+                // Parallel writes are safe only because each ires fills its own row. With debug
+                // on, the log is written, so the cases run one at a time.
+                Parallel.ForEach(LoadCaseTimeSeries, new ParallelOptions { MaxDegreeOfParallelism = debug ? 1 : -1 },
                     ires =>
                     {
                         if (debug)

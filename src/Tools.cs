@@ -320,7 +320,7 @@ namespace SINReadAndProcessing
         /// Reads the point coordinates of element ELNO from its type-15 record into XYZ. ISTAT is
         /// set to 1 when the point count differs from inod, and to 2 when no record matches.
         /// </summary>
-        public static void GetRDPOINTSdata(List<ISifData> listOfRDPOINTS, int ELNO,IDictionary<int,double[]> XYZ, int ISTAT)
+        public static void GetRDPOINTSdata(List<ISifData> listOfRDPOINTS, int ELNO,IDictionary<int,double[]> XYZ, out int ISTAT)
         {
             ISTAT = 0;
             // process Point temperature

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace SINReadAndProcessing.Tests
@@ -63,6 +64,14 @@ namespace SINReadAndProcessing.Tests
             // The third target matches no case and falls back to the maximum's case; the fifth is zero.
             int[,] extreme = analysis.FindExtremeRes(5, 2, values, new double[] { 20, -30, 999, 120, 0 }, maximum, new[] { 0.01, 0.01, 0.01, 0.01, 0.01 });
             Assert.Equal(new int[,] { { 4, 0 }, { 0, 0 }, { 3, 1 }, { 0, 0 }, { 4, 2 }, { 0, 0 }, { 4, 3 }, { 0, 0 }, { 0, 4 }, { 0, 0 } }, extreme);
+
+            // Local case 5 holds no forces: element 1 gets a zero row in it.
+            StaticAnalysis partial = Sample.Open(Sample.Copy(GapTests.LocalCases.Concat(new[] { "RDRESREF 7 5 1 5 3 0 0" })));
+            partial.GetFEModel().ExtractALLBeam15Forces();
+            Dictionary<int, double[,]> maxima;
+            IDictionary<int, double[,]> series = partial.GetTimeSeries_and_Maximum(new List<int> { 1 }, 3, 5, out maxima);
+            Sample.Equal(new double[6], Sample.Row(series[1], 5));
+            Sample.Equal(new double[] { 20, -30, 30, 120, 0, 0 }, Sample.Column(maxima[1], 0));
 
             double[,] bsld = new double[5, 6];
             for (int i = 0; i < 5; i++) for (int j = 0; j < 6; j++) bsld[i, j] = 1;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DNV.Sesam.SifApi.Core;
+using DNV.Sesam.SifApi.IO;
 using Xunit;
 
 namespace SINReadAndProcessing.Tests
@@ -16,6 +18,8 @@ namespace SINReadAndProcessing.Tests
             Assert.Equal(new[] { 3, 15, 2, 4, 3 }, model.GELMT[3].Take(5));
             Assert.Equal(new[] { 6.0, 0, 4 }, model.NODEXYZ[3]);
             Assert.Equal(new List<int> { 1, 4 }, model.SupportNodes);
+            // A boundary record whose codes are all free makes no support.
+            Assert.Equal(new List<int> { 1, 4 }, Sample.Open(Sample.Copy(new[] { "BNBCD 2 6 0 0 0 0 0 0" })).GetFEModel().SupportNodes);
             Assert.Equal(new Dictionary<string, int> { { "C1", 1 }, { "B1", 2 }, { "C2", 3 } }, model.Concept_Name_Id);
             Assert.Equal(new List<int> { 2 }, model.ISCON_ElmtList[2]);
             Assert.Equal(new Dictionary<string, int> { { "DEAD", 1 }, { "WIND", 2 } }, model.LCNameIRESMap);
@@ -23,6 +27,17 @@ namespace SINReadAndProcessing.Tests
             Assert.Equal(new Dictionary<string, int> { { "J1", 1 }, { "J2", 2 }, { "J3", 3 }, { "J4", 4 } }, model.JointNodeMap);
             Assert.Equal(6, model.NumRVFORCES);
             Assert.Equal(new[] { "kN", "m", "Ton" }, new[] { model.GetForceUnitLabel(), model.GetLengthUnitLabel(), model.GetMassUnitLabel() });
+
+            using (ISifDataReader reader = SesamDataFactory.CreateReader(Path.GetTempPath(), Sample.SamplePath))
+            {
+                Assert.Equal(0, reader.CreateModel());
+                List<ISifData> points = reader.ReadAll("RDPOINTS", 3);
+                int status;
+                Tools.GetRDPOINTSdata(points, 2, new Dictionary<int, double[]>(), out status);
+                Assert.Equal(0, status);
+                Tools.GetRDPOINTSdata(points, 9, new Dictionary<int, double[]>(), out status);
+                Assert.Equal(2, status);
+            }
 
             var analysis = new StaticAnalysis();
             analysis.SetLogFile(new StreamWriter(Stream.Null));
@@ -45,6 +60,9 @@ namespace SINReadAndProcessing.Tests
             Assert.Matches(@"Member Name X9\s+do not exists\.", withMidpoint);
             Assert.Matches(@"Resultcase NOPE\s+do not exists in BeamForces", withMidpoint);
             Assert.DoesNotContain("-6.000000e+001", Print(model, false));
+            FEModel withoutMembers = Sample.Open(Sample.Copy(new string[0], "TDSCONC", "SCONCEPT", "SCONMESH")).GetFEModel();
+            withoutMembers.ExtractBeamEndForces();
+            Assert.Matches(@"Member Name C1\s+do not exists\.", Print(withoutMembers, false));
 
             model.ExtractALLBeam15Forces();
             Assert.Equal(-120, model.GetOneElementEndForces(1, 2)[5, 2]);

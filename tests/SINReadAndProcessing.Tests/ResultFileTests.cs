@@ -33,17 +33,8 @@ namespace SINReadAndProcessing.Tests
             }
             Assert.Equal(SinSifWrite.GetModelDate(folder, sample), SinSifWrite.GetModelDate(folder, rewritten));
 
-            // The round trip resolves the file name against the working directory.
-            string previous = Directory.GetCurrentDirectory();
-            try
-            {
-                Directory.SetCurrentDirectory(folder);
-                SinSifWrite.SifSinSinSifCompare(folder, "frame.SIF", "");
-            }
-            finally
-            {
-                Directory.SetCurrentDirectory(previous);
-            }
+            // The round trip resolves the file name against the work folder, not the current directory.
+            SinSifWrite.SifSinSinSifCompare(folder, "frame.SIF", "");
             string[] lines = File.ReadAllLines(Path.Combine(folder, "frame.SIF_TestRoundTripSifSinSinSifCompare.txt"));
             var ratios = lines.Where(l => l.StartsWith(" expectedBase / divisor ")).Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)).ToList();
             Assert.True(ratios.Count > 100);
