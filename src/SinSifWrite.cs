@@ -37,10 +37,11 @@ namespace SINReadAndProcessing
             try
             {
                 logFile.WriteLine("BEG TestRoundTripSifSinSinSifCompare");
-                string[] modelInfo = GetModelDate(workFolder, Path.Combine(workFolder, fileName));
                 // The file name is resolved against the work folder, like the log file. The input
                 // folder only decides where the temporary folder goes.
-                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSifData = ReadModelData(Path.Combine(workFolder, path), workFolder, Path.Combine(workFolder, fileName), logFile);
+                string modelFile = Path.Combine(workFolder, fileName);
+                string[] modelInfo = GetModelDate(workFolder, modelFile);
+                KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSifData = ReadModelData(Path.Combine(workFolder, path), workFolder, modelFile, logFile);
                 // WriteSinFile returns a full path with a random part, which is read back as is.
                 string sfile = WriteSinFile(workFolder, fileName, listOfSifData.Key, listOfSifData.Value, modelInfo);
                 KeyValuePair<SortedDictionary<string, ITableOfContents<int>>, SortedDictionary<string, SortedDictionary<ISifIndex, List<ISifData>>>> listOfSinData = ReadModelData(workFolder, workFolder, sfile, logFile);
