@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -50,7 +51,7 @@ namespace SINReadAndProcessing.Tests
         [Fact]
         public void TimeSeriesOfLocalCasesAndTheirExtremes()
         {
-            StaticAnalysis analysis = Sample.Open(Sample.Copy(GapTests.LocalCases));
+            StaticAnalysis analysis = Sample.Open(Sample.Copy(LocalCases));
             analysis.GetFEModel().ExtractALLBeam15Forces();
 
             double[,] values = analysis.GetTimeSeries_of_ForceComponent(1);
@@ -66,7 +67,7 @@ namespace SINReadAndProcessing.Tests
             Assert.Equal(new int[,] { { 4, 0 }, { 0, 0 }, { 3, 1 }, { 0, 0 }, { 4, 2 }, { 0, 0 }, { 4, 3 }, { 0, 0 }, { 0, 4 }, { 0, 0 } }, extreme);
 
             // Local case 5 holds no forces: element 1 gets a zero row in it.
-            StaticAnalysis partial = Sample.Open(Sample.Copy(GapTests.LocalCases.Concat(new[] { "RDRESREF 7 5 1 5 3 0 0" })));
+            StaticAnalysis partial = Sample.Open(Sample.Copy(LocalCases.Concat(new[] { "RDRESREF 7 5 1 5 3 0 0" })));
             partial.GetFEModel().ExtractALLBeam15Forces();
             Dictionary<int, double[,]> maxima;
             IDictionary<int, double[,]> series = partial.GetTimeSeries_and_Maximum(new List<int> { 1 }, 3, 5, out maxima);
@@ -80,6 +81,43 @@ namespace SINReadAndProcessing.Tests
             Assert.Equal(new[] { new List<int>(), new List<int> { 3, 4 }, new List<int>() }, batches);
             Sample.Equal(new double[] { 1, 1, 1, 1, 1, 1 }, Sample.Row(bsld, 2));
             Sample.Equal(new double[] { 1, 0, 0, 0, 0, 0 }, Sample.Row(bsld, 4));
+        }
+
+        [Fact]
+        public void SimulationOfLocalCasesFindsTheMaximaInTheFile()
+        {
+            string path = Sample.Copy(LocalCases);
+            var maximumForces = new Dictionary<int, Dictionary<int, double[,]>>();
+            var valuesForces = new Dictionary<int, Dictionary<int, double[,]>>();
+            var valuesBSLD = new Dictionary<int, double[,]>();
+            var maximumBSLD = new Dictionary<int, double[,]>();
+            var models = new Dictionary<int, FEModel>();
+
+            Tools.ProcessSimulation(Path.GetDirectoryName(path), path, 7, new List<string> { "C1" }, 1,
+                new StreamWriter(Stream.Null), ref maximumForces, ref valuesForces, ref valuesBSLD, ref maximumBSLD, ref models);
+
+            // Element 1 in case 3 (the dead load) and case 4 (the wind load): tension, compression,
+            // the shear and the moment resultants, torque.
+            Sample.Equal(new double[] { 0, -30, 0, 0, 0, 0 }, Sample.Row(valuesForces[1][7], 3));
+            Sample.Equal(new double[] { 20, 0, 30, 120, 0, 0 }, Sample.Row(valuesForces[1][7], 4));
+            Sample.Equal(new double[] { 20, -30, 30, 120, 0, 0 }, Sample.Column(maximumForces[1][7], 0));
+            Sample.Equal(new double[] { 4, 3, 4, 4, 3, 3 }, Sample.Column(maximumForces[1][7], 1));
+            Sample.Equal(new double[] { 0, 0, 60, 0, -180, 0 }, Sample.Row(valuesBSLD[7], 3));
+            Sample.Equal(new double[] { -30, 0, 0, 0, -120, 0 }, Sample.Row(valuesBSLD[7], 4));
+            Sample.Equal(new double[] { -30, 0, 60, 0, -180, 0 }, Sample.Column(maximumBSLD[7], 0));
+            Sample.Equal(new double[] { 4, 3, 3, 3, 3, 3 }, Sample.Column(maximumBSLD[7], 1));
+        }
+
+        /// <summary>
+        /// Local cases 3 and 4 carrying the forces of cases 1 and 2.
+        /// </summary>
+        public static IEnumerable<string> LocalCases
+        {
+            get
+            {
+                return new[] { "RDRESREF 7 3 1 3 3 0 0", "RDRESREF 7 4 1 4 3 0 0" }
+                    .Concat(Sample.ForcesOfCase(1, 3)).Concat(Sample.ForcesOfCase(2, 4));
+            }
         }
     }
 }

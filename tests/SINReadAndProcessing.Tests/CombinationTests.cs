@@ -49,5 +49,26 @@ namespace SINReadAndProcessing.Tests
             combination.LoadcaseFactor.Add("EQK", 1);
             return combination;
         }
+
+        [Fact]
+        public void StaticCombinationAsFirstCallGivesTheFactoredSums()
+        {
+            StaticAnalysis analysis = Sample.Open(Sample.SamplePath);
+
+            IDictionary<int, double[,]> result = analysis.CombineElementForces(
+                analysis.GetFEModel().GetALLElementForcesofResultcase(1), Combination("ULS", 1.35, 1.5), "NAME");
+
+            Sample.Equal(new[] { -10.5, -45, 0, 0, 0, -180 }, Sample.Column(result[1], 2));
+            Sample.Equal(new[] { 0, 0, 1.35 * 30 + 1.5 * 20, 0, 0, 0 }, Sample.Column(result[2], 2));
+            Sample.Equal(new[] { -70.5, 0, 0, 0, 0, 0 }, Sample.Column(result[3], 0));
+        }
+
+        public static LoadCombination Combination(string name, double dead, double wind)
+        {
+            var combination = new LoadCombination(name);
+            combination.LoadcaseFactor.Add("DEAD", dead);
+            combination.LoadcaseFactor.Add("WIND", wind);
+            return combination;
+        }
     }
 }

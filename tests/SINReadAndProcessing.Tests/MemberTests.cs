@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace SINReadAndProcessing.Tests
@@ -34,6 +35,21 @@ namespace SINReadAndProcessing.Tests
 
             double euler = Math.PI * Math.PI * emod * inertia / (length * length);
             Assert.InRange(load, euler * 0.999, euler * 1.001);
+        }
+
+        [Fact]
+        public void ForcesAtTheFarEndOfAMemberAreThoseAtTheEndOfItsLastElement()
+        {
+            FEModel model = Sample.Open(Sample.SamplePath).GetFEModel();
+            var lineLoads = new Dictionary<int, List<double[]>>();
+            foreach (int element in model.GELMT.Keys) lineLoads.Add(element, model.GetIELNOLineLoadFromlistBELOAD1(element, 1));
+            IDictionary<int, double[,]> endForces = model.GetALLElementForcesofResultcase(1);
+            Func<double, double[]> at = rpos => Tools.GetBeamPositionalForces(2, rpos, 1, model.SCONCEPT, model.SCONMESH, model.GELMT,
+                model.NODEXYZ, model.ECCBook, model.ElmtRef, model.ElmtGUNIV, endForces, lineLoads, new StreamWriter(Stream.Null));
+
+            // B1 carries 10 kN/m over 6 m: the shear at its ends is 30 kN and its moment 45 kNm at mid-span.
+            Sample.Equal(new double[] { 0, 0, 30, 0, 0, 0 }, at(1.0));
+            Sample.Equal(new double[] { 0, 0, 0, 0, 45, 0 }, at(0.5));
         }
     }
 }

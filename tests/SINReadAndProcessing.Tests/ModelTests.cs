@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -100,6 +101,43 @@ namespace SINReadAndProcessing.Tests
             Assert.Equal(1, model.SetUnitFactor(new double[] { 1, 1, 1000 }));
             Assert.Equal(0, model.SetUnitFactor(new double[] { 1, 1, 0.01, 1000, 1 }));
             Assert.Equal(new[] { "kN", "cm", "kN/cm*s^2" }, new[] { model.GetForceUnitLabel(), model.GetLengthUnitLabel(), model.GetMassUnitLabel() });
+        }
+
+        [Fact]
+        public void SectionFactorsComeFromThePipeOrFromTheBeamSection()
+        {
+            FEModel model = Sample.Open(Sample.SamplePath).GetFEModel();
+
+            double area = Math.PI / 4 * (0.3 * 0.3 - 0.28 * 0.28);
+            double modulus = Math.PI / 64 * (Math.Pow(0.3, 4) - Math.Pow(0.28, 4)) / 0.15;
+            double[] pipe = model.GetSAFAC(3);
+            Assert.Equal(1 / area, pipe[0], 1e-3);
+            Assert.Equal(1 / modulus, pipe[1], 1e-3);
+            Assert.Equal(1 / modulus, pipe[2], 1e-3);
+            Sample.Equal(new[] { 1 / 0.008, 1 / 6e-4, 1 / 2e-4 }, model.GetSAFAC(1));
+        }
+
+        [Fact]
+        public void ElementsMapToTheirMembersAndMembersKnowTheirEnds()
+        {
+            FEModel model = Sample.Open(Sample.SamplePath).GetFEModel();
+
+            Assert.Equal(new Dictionary<int, int> { { 1, 1 }, { 2, 2 }, { 3, 3 } }, model.Elmt_ISCON_Map);
+            Assert.Equal(new Dictionary<int, int> { { 1, 1 }, { 2, 2 }, { 3, 3 } }, model.Elmt_ChildISCON_Map);
+            Assert.Equal(new[] { 1, 2 }, model.ISCONMemberEnds[1]);
+            Assert.Equal(new[] { 2, 3 }, model.ISCONMemberEnds[2]);
+            Assert.Equal(new[] { 4, 3 }, model.ISCONMemberEnds[3]);
+        }
+
+        [Fact]
+        public void ModelWithoutResultNamesListsForcesUnderTheLoadCaseNumbers()
+        {
+            FEModel model = Sample.Open(Sample.Copy(new string[0], "TDRESREF")).GetFEModel();
+
+            model.ExtractBeamEndForces();
+
+            Assert.Equal(new[] { "RES_1", "RES_2" }, model.GetBeamEndForces().Keys.OrderBy(k => k));
+            Sample.Equal(new double[] { 20, -30, 0, 0, 0, -120 }, Sample.Column(model.GetBeamEndForces()["RES_2"].EndForces[1], 2));
         }
     }
 }

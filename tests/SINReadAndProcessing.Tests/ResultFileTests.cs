@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -47,6 +48,38 @@ namespace SINReadAndProcessing.Tests
                 "length of list of SIN read data is not equal to SIF read length -- sifLength = 1, sinLength = 2",
                 "END TestRoundTripSifSinSinSifCompare",
             }, mismatches);
+        }
+
+        [Fact]
+        public void NewResultFileHoldsTheCombinedForcesUnderTheCombinationNames()
+        {
+            StaticAnalysis analysis = Sample.Open(Sample.SamplePath);
+            LoadCombination uls = CombinationTests.Combination("ULS", 1.35, 1.5);
+            LoadCombination sls = CombinationTests.Combination("SLS", 1.0, 1.0);
+            IDictionary<int, double[,]> characteristic = analysis.GetFEModel().GetALLElementForcesofResultcase(1);
+            var forces = new List<ElementForces>
+            {
+                new ElementForces("ULS", analysis.CombineElementForces(characteristic, uls, "NAME")),
+                new ElementForces("SLS", analysis.CombineElementForces(characteristic, sls, "NAME")),
+            };
+            string folder = Sample.NewFolder();
+
+            string one = analysis.CreateNewResultFile(1, folder, Sample.SamplePath, "one.SIF", forces.Take(1).ToList(), new List<LoadCombination> { uls });
+            string two = analysis.CreateNewResultFile(1, folder, Sample.SamplePath, "two.SIF", forces, new List<LoadCombination> { uls, sls });
+
+            FEModel first = Sample.Open(one).GetFEModel();
+            Assert.Equal(new Dictionary<string, int> { { "ULS", 1 } }, first.LCNameIRESMap);
+            Assert.Contains("     C1      ULS       J1  -1.050000e+001  -4.500000e+001", Listing(first, "ULS"));
+            FEModel second = Sample.Open(two).GetFEModel();
+            Assert.Equal(new Dictionary<string, int> { { "ULS", 1 }, { "SLS", 2 } }, second.LCNameIRESMap);
+            Assert.Contains("     C1      ULS       J1  -1.050000e+001  -4.500000e+001", Listing(second, "ULS"));
+            Assert.Contains("     C1      SLS       J1  -1.000000e+001  -3.000000e+001", Listing(second, "SLS"));
+        }
+
+        private static string Listing(FEModel model, string resultCase)
+        {
+            model.ExtractBeamEndForces();
+            return Sample.Listing(model, new List<string> { "C1" }, new List<string> { resultCase }, false);
         }
     }
 }
