@@ -201,7 +201,7 @@ namespace SINReadAndProcessing
             foreach (var data in listGC)
             {
                 var dataVar = data.Data;
-                int inod1 = (int)dataVar[0];
+                int idim = (int)dataVar[0];
                 int inodind = (int)dataVar[1];
                 int ictyp = (int)dataVar[2];
                 int NORICNOD = (int)dataVar[3];
@@ -224,8 +224,8 @@ namespace SINReadAndProcessing
             {
                 var dataVar = data.Data;
                 int KMESHTYP = (int)dataVar[0];
-                int INODIND2 = (int)dataVar[1];
-                int mNode = INODIND2;
+                int inodind = (int)dataVar[1];
+                int mNode = inodind;
                 double[] XYZ = new double[3];
                 XYZ[0] = dataVar[2];
                 XYZ[1] = dataVar[3];
@@ -248,11 +248,11 @@ namespace SINReadAndProcessing
             {
                 var dataVar = data.Data;
                 int ISTPNOD = (int)dataVar[0];
-                int NODIND7 = (int)dataVar[1];
+                int inodind = (int)dataVar[1];
                 int ISUPEL = (int)dataVar[2];
                 int[] bnd = { ISUPEL, (int)dataVar[3], (int)dataVar[4], (int)dataVar[5], (int)dataVar[6], (int)dataVar[7], (int)dataVar[8] };
 
-                int mNode = NODIND7;
+                int mNode = inodind;
                 if (!(BND.ContainsKey(mNode)))
                 {
                     BND.Add(new KeyValuePair<int, int[]>(mNode, bnd));
@@ -293,7 +293,7 @@ namespace SINReadAndProcessing
             {
                 var dataVar = data.Data;
                 int ntrans = (int)dataVar[0];
-                int INODIND3 = (int)dataVar[1];
+                int inodind = (int)dataVar[1];
                 double[,] T = new double[3, 3];
                 T[0, 0]= dataVar[2];
                 T[1, 0] =dataVar[3];
@@ -308,9 +308,9 @@ namespace SINReadAndProcessing
                 T[2, 2]=dataVar[10];
 
                 
-                if (!(NODTransformD.ContainsKey(INODIND3)))
+                if (!(NODTransformD.ContainsKey(inodind)))
                 {
-                    NODTransformD.Add(new KeyValuePair<int, double[,]>(INODIND3, T));
+                    NODTransformD.Add(new KeyValuePair<int, double[,]>(inodind, T));
                 }
             }
             return NODTransformD;
@@ -1051,18 +1051,17 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
-                int i1 = (int)dataVar[2];
-                int i2 = (int)dataVar[3];
-                int i6 = (int)dataVar[4];
-                int i8 = (int)dataVar[5];
-                int i7 = (int)dataVar[6];
-                int key = i4;
-                int[] info = { i6, i8, i1, i2 };
+                int ires = (int)dataVar[1];
+                int iEIGR = (int)dataVar[2];
+                int lcNumber = (int)dataVar[3];
+                int typca = (int)dataVar[4];
+                int iscom = (int)dataVar[5];
+                int numScalars = (int)dataVar[6];
+                int[] info = { typca, iscom, iEIGR, lcNumber };
                 // Make sure not to add ILC's twice
-                if (!(BCase.ContainsKey(key)))
+                if (!(BCase.ContainsKey(ires)))
                 {
-                    BCase.Add(new KeyValuePair<int, int[]>(key, info));
+                    BCase.Add(new KeyValuePair<int, int[]>(ires, info));
                 }
             }
 
@@ -1076,18 +1075,17 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i3 = (int)dataVar[1];
-                int i1 = (int)dataVar[0];
-                int key = i3;
-                double[] modeV = new double[i1];
-                for (int i = 0; i < i1; i++)
+                int ires = (int)dataVar[1];
+                int idim = (int)dataVar[0];
+                double[] modeV = new double[idim];
+                for (int i = 0; i < idim; i++)
                 {
                     modeV[i] = dataVar[i];
                 }
                 // Make sure not to add ILC's twice
-                if (!BCase.ContainsKey(key))
+                if (!BCase.ContainsKey(ires))
                 {
-                    BCase.Add(new KeyValuePair<int, double[]>(key, modeV));
+                    BCase.Add(new KeyValuePair<int, double[]>(ires, modeV));
                 }
             }
 
@@ -1101,11 +1099,10 @@ namespace SINReadAndProcessing
             foreach (var data in listOfBSELL)
             {
                 var dataVar = data.Data;
-                int i2 = (int)dataVar[0];
-                int i3 = (int)dataVar[1];
-                int key = i3;
-                double[] value = new double[i2];
-                for (int i = 0; i < i2; i++)
+                int idim = (int)dataVar[0];
+                int key = (int)dataVar[1];
+                double[] value = new double[idim];
+                for (int i = 0; i < idim; i++)
                 {
                     value[i] = dataVar[i];
                 }
@@ -1137,13 +1134,13 @@ namespace SINReadAndProcessing
                 int key = (int)dataVar[1];
                 int iEIGR = (int)dataVar[2];
                 int id = (int)dataVar[3];
-                int i4_7 = (int)dataVar[4];
-                int i5 = (int)dataVar[5];
+                int typca = (int)dataVar[4];
+                int iscom = (int)dataVar[5];
 
                 bool isFound = false;
                 // Only result records with field 4 = 1 and field 5 = 0 count as modes. modeMap
                 // gives each selected one a 1-based running mode number.
-                if (i4_7 == 1 && i5 == 0)
+                if (typca == 1 && iscom == 0)
                 {
                     isFound = true;
                     numModes++;
@@ -1159,27 +1156,26 @@ namespace SINReadAndProcessing
             {
                 var dataVar = data.Data;
 
-                int i1 = (int)dataVar[1];
-                int i6 = (int)dataVar[2];
-                nodeMap.Add(i1, i6);
+                int kind = (int)dataVar[1];
+                int ncomp = (int)dataVar[2];
+                nodeMap.Add(kind, ncomp);
             }
             double[,] modeshape = new double[nNODES * 6, numModes];
             foreach (var data in listRVNODDIS)
             {
                 var dataVar = data.Data;
-                int i3 = (int)dataVar[1];
-                int i1 = (int)dataVar[2];
-                int i4 = (int)dataVar[3];
-                int i2 = (int)dataVar[4];
+                int ires = (int)dataVar[1];
+                int node = (int)dataVar[2];
+                int kind = (int)dataVar[3];
 
                 // Only nodes whose RDNODRES entry equals 6 are stored. Both lookups throw
                 // KeyNotFoundException for unknown ids.
-                if (flags[i3] && nodeMap[i4] == 6)
+                if (flags[ires] && nodeMap[kind] == 6)
                 {
                     // This assumes internal node numbers run from 1 to the GNODE count; a larger
                     // number overruns the matrix.
-                    int i = (i1 - 1) * 6;
-                    int k = modeMap[i3];
+                    int i = (node - 1) * 6;
+                    int k = modeMap[ires];
                     double[] disp = new double[]
                     {
                     dataVar[5], dataVar[6], dataVar[7], dataVar[8], dataVar[9], dataVar[10]
@@ -1257,17 +1253,17 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
-                int i1 = (int)dataVar[2];
-                int i2 = (int)dataVar[3];
-                int i6 = (int)dataVar[4];
-                int i8 = (int)dataVar[5];
-                int i7 = (int)dataVar[6];
+                int ires = (int)dataVar[1];
+                int iEIGR = (int)dataVar[2];
+                int lcNumber = (int)dataVar[3];
+                int typca = (int)dataVar[4];
+                int iscom = (int)dataVar[5];
+                int numScalars = (int)dataVar[6];
                 // extra scalar data var[7], [8]
-                if (i6 == 1) // igseres.EQ.1)THEN
+                if (typca == 1) // igseres.EQ.1)THEN
                 {
                     int key = numLC;
-                    for (int k = 1; k <= i7; k += 1)
+                    for (int k = 1; k <= numScalars; k += 1)
                     {
                         // Each scalar entry is read as a (type, index, value) triple starting just
                         // after field 6.
@@ -1303,17 +1299,17 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
-                int i6 = (int)dataVar[4];
-                int i8 = (int)dataVar[5];
-                int i7 = (int)dataVar[6];
+                int ires = (int)dataVar[1];
+                int typca = (int)dataVar[4];
+                int iscom = (int)dataVar[5];
+                int numScalars = (int)dataVar[6];
                 // extra scalar data var[7], [8]
-                if (i6 == 1) 
+                if (typca == 1) 
                 {
                     int key = numLC;
                     if (!(ModeIREs.ContainsKey(key)))
                     {
-                        ModeIREs.Add((new KeyValuePair<int, int>(key, i4)));
+                        ModeIREs.Add((new KeyValuePair<int, int>(key, ires)));
                     }
                     numLC++;
                 }
@@ -1332,15 +1328,14 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
-                int i6 = (int)dataVar[4];
-                int i5 = (int)dataVar[3];
-                if (i6 == 0) 
+                int ires = (int)dataVar[1];
+                int typca = (int)dataVar[4];
+                int lcNumber = (int)dataVar[3];
+                if (typca == 0) 
                 {
-                    int key = i5;
-                    if (!(LCNumberToIRES.ContainsKey(key)))
+                    if (!(LCNumberToIRES.ContainsKey(lcNumber)))
                     {
-                        LCNumberToIRES.Add((new KeyValuePair<int, int>(key, i4)));
+                        LCNumberToIRES.Add((new KeyValuePair<int, int>(lcNumber, ires)));
                     }
                 }
             }
@@ -1360,29 +1355,28 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
-                int i6 = (int)dataVar[4];
-                int i8 = (int)dataVar[5];
-                int i7 = (int)dataVar[6];
-                int i5 = (int)dataVar[3];
+                int ires = (int)dataVar[1];
+                int typca = (int)dataVar[4];
+                int iscom = (int)dataVar[5];
+                int numScalars = (int)dataVar[6];
+                int lcNumber = (int)dataVar[3];
                 // extra scalar data var[7], [8]
-                if (i6 == 3) 
+                if (typca == 3) 
                 {
-                    int key = i4;
-                    if (!(LCNumberToIRES.ContainsKey(key)))
+                    if (!(LCNumberToIRES.ContainsKey(ires)))
                     {
-                        LCNumberToIRES.Add((new KeyValuePair<int, int>(key, i5)));
+                        LCNumberToIRES.Add((new KeyValuePair<int, int>(ires, lcNumber)));
                     }
-                    for (int k = 1; k <= i7; k += 1)
+                    for (int k = 1; k <= numScalars; k += 1)
                     {
                         int sindex = (int)dataVar[3 * k + 4];
                         int nindex = (int)dataVar[3 * k + 5];
                         double val = dataVar[3 * k + 6];
                         if (sindex == 2)
                         {
-                            if (!(DynamicIRESTime.ContainsKey(key)))
+                            if (!(DynamicIRESTime.ContainsKey(ires)))
                             {
-                                DynamicIRESTime.Add((new KeyValuePair<int, double>(key , val)));
+                                DynamicIRESTime.Add((new KeyValuePair<int, double>(ires , val)));
                             }
                         }
 
@@ -1399,13 +1393,13 @@ namespace SINReadAndProcessing
             foreach (var data in listTDRESREF)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
+                int ires = (int)dataVar[1];
                 string name = data.TextList[0];
                 // trim name
                 string tnam = name.Trim();
                 if (!(LCNameToIRES.ContainsKey(tnam)))
                 {
-                    LCNameToIRES.Add((new KeyValuePair<string, int>(tnam, i4)));
+                    LCNameToIRES.Add((new KeyValuePair<string, int>(tnam, ires)));
                 }
             }
             return LCNameToIRES;
@@ -1414,21 +1408,21 @@ namespace SINReadAndProcessing
         //TDLOAD
         public static IDictionary<string, int> GetLCNAMETDLOAD(List<ISifData> listTDLOAD)
         {
-            IDictionary<string, int> LCNameToIRES = new Dictionary<string, int>();
+            IDictionary<string, int> LCNameToNumber = new Dictionary<string, int>();
 
             foreach (var data in listTDLOAD)
             {
                 var dataVar = data.Data;
-                int i4 = (int)dataVar[1];
+                int lcNumber = (int)dataVar[1];
                 string name = data.TextList[0];
                 // trim name
                 string tnam = name.Trim();
-                if (!(LCNameToIRES.ContainsKey(tnam)))
+                if (!(LCNameToNumber.ContainsKey(tnam)))
                 {
-                    LCNameToIRES.Add((new KeyValuePair<string, int>(tnam, i4)));
+                    LCNameToNumber.Add((new KeyValuePair<string, int>(tnam, lcNumber)));
                 }
             }
-            return LCNameToIRES;
+            return LCNameToNumber;
         }
 
         /// <summary>
