@@ -3001,23 +3001,23 @@ namespace SINReadAndProcessing
         }
 
         /// <summary>
-        /// Fills dic0 (section id → card name), dic1 (section id → full record) and dic2 (TDSECT
-        /// second index → name) for every supported section card. An id already present is not
-        /// replaced, so earlier cards take precedence.
+        /// Fills sectType (section id → card name), sectSize (section id → full record) and
+        /// sectName (TDSECT second index → name) for every supported section card. An id already
+        /// present is not replaced, so earlier cards take precedence.
         /// </summary>
-        public static void CheckSectionType(ISifDataReader model,IDictionary<int,string> dic0,IDictionary<int,double[]> dic1, IDictionary<int,string> dic2,
+        public static void CheckSectionType(ISifDataReader model,IDictionary<int,string> sectType,IDictionary<int,double[]> sectSize, IDictionary<int,string> sectName,
             TextWriter logFile)
         {
             // -------------------------------------------------------------------------
             // Check GPIPE
             // -------------------------------------------------------------------------
-            long numGPIPE = model.GetCount("GPIPE");
+            long count = model.GetCount("GPIPE");
             // GPIPE and GIORH log a zero count; the other cards log only when present.
-            if (numGPIPE == 0)
+            if (count == 0)
                 logFile.WriteLine("---NumGpipe =" + 0);
             else
             {
-                int numGPIPEi = (int)numGPIPE;
+                int numGPIPEi = (int)count;
                 logFile.WriteLine("---NumGpipe =" + numGPIPEi);
                 // The read position is reset before each ReadAll, so every card type is read from
                 // its start.
@@ -3028,200 +3028,200 @@ namespace SINReadAndProcessing
                     var dataVar = data.Data;
                     int idim = (int)dataVar[0];
                     int irgco = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(irgco)))
+                    if (!(sectType.ContainsKey(irgco)))
                     {
-                        dic0.Add(irgco, "GPIPE");
+                        sectType.Add(irgco, "GPIPE");
                     }
                     double[] v = new double[idim];
                     for (int i = 0; i < idim; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(irgco)))
+                    if (!(sectSize.ContainsKey(irgco)))
                     {
-                        dic1.Add(irgco, v);
+                        sectSize.Add(irgco, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GIORH
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GIORH");
-            if (numGPIPE == 0)
+            count = model.GetCount("GIORH");
+            if (count == 0)
                 logFile.WriteLine("---NumGIORH =" + 0);
             else
             {
-                int numGIORHi = (int)numGPIPE;
+                int numGIORHi = (int)count;
                 logFile.WriteLine("---NumGIORH =" + numGIORHi);
                 model.SetFirstTimeReadAll("GIORH   ");
-                List<ISifData> list1 = model.ReadAll("GIORH   ", numGIORHi);
-                foreach (var data in list1)
+                List<ISifData> list = model.ReadAll("GIORH   ", numGIORHi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GIORH");
+                        sectType.Add(IRGCO, "GIORH");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if(!(dic1.ContainsKey(IRGCO)))
+                    if(!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GBOX
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GBOX");
-            if (numGPIPE > 0)
+            count = model.GetCount("GBOX");
+            if (count > 0)
             {
-                int numGBOXi = (int)numGPIPE;
+                int numGBOXi = (int)count;
                 logFile.WriteLine("---NumGBOX =" + numGBOXi);
                 model.SetFirstTimeReadAll("GBOX    ");
-                List<ISifData> list2 = model.ReadAll("GBOX    ", numGBOXi);
-                foreach (var data in list2)
+                List<ISifData> list = model.ReadAll("GBOX    ", numGBOXi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GBOX");
+                        sectType.Add(IRGCO, "GBOX");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(IRGCO)))
+                    if (!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GLSEC
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GLSEC");
-            if (numGPIPE > 0)
+            count = model.GetCount("GLSEC");
+            if (count > 0)
             {
-                int numGLSECi = (int)numGPIPE;
+                int numGLSECi = (int)count;
                 logFile.WriteLine("---NumGLSEC =" + numGLSECi);
                 model.SetFirstTimeReadAll("GLSEC   ");
-                List<ISifData> list3 = model.ReadAll("GLSEC   ", numGLSECi);
-                foreach (var data in list3)
+                List<ISifData> list = model.ReadAll("GLSEC   ", numGLSECi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GLSEC");
+                        sectType.Add(IRGCO, "GLSEC");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(IRGCO)))
+                    if (!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GBARM
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GBARM");
-            if (numGPIPE > 0)
+            count = model.GetCount("GBARM");
+            if (count > 0)
             {
-                int numGBARMi = (int)numGPIPE;
+                int numGBARMi = (int)count;
                 logFile.WriteLine("---NumGBARM =" + numGBARMi);
                 model.SetFirstTimeReadAll("GBARM   ");
-                List<ISifData> list4 = model.ReadAll("GBARM   ", numGBARMi);
-                foreach (var data in list4)
+                List<ISifData> list = model.ReadAll("GBARM   ", numGBARMi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GBARM");
+                        sectType.Add(IRGCO, "GBARM");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(IRGCO)))
+                    if (!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GPGDOW
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GPGDOW");
-            if (numGPIPE > 0)
+            count = model.GetCount("GPGDOW");
+            if (count > 0)
             {
-                int numGPGDOWi = (int)numGPIPE;
+                int numGPGDOWi = (int)count;
                 logFile.WriteLine("---NumGPGDOW =" + numGPGDOWi);
                 model.SetFirstTimeReadAll("GPGDOW  ");
-                List<ISifData> list5 = model.ReadAll("GPGDOW  ", numGPGDOWi);
-                foreach (var data in list5)
+                List<ISifData> list = model.ReadAll("GPGDOW  ", numGPGDOWi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GPGDOW");
+                        sectType.Add(IRGCO, "GPGDOW");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(IRGCO)))
+                    if (!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
             // -------------------------------------------------------------------------
             // Check GPGBOX
             // -------------------------------------------------------------------------
-            numGPIPE = model.GetCount("GPGBOX");
-            if (numGPIPE > 0)
+            count = model.GetCount("GPGBOX");
+            if (count > 0)
             {
-                int numGPGBOXi = (int)numGPIPE;
+                int numGPGBOXi = (int)count;
                 logFile.WriteLine("---NumGPGBOX =" + numGPGBOXi);
                 model.SetFirstTimeReadAll("GPGBOX  ");
-                List<ISifData> list6 = model.ReadAll("GPGBOX  ", numGPGBOXi);
-                foreach (var data in list6)
+                List<ISifData> list = model.ReadAll("GPGBOX  ", numGPGBOXi);
+                foreach (var data in list)
                 {
                     var dataVar = data.Data;
                     int IDIM = (int)dataVar[0];
                     int IRGCO = (int)dataVar[1];
-                    if (!(dic0.ContainsKey(IRGCO)))
+                    if (!(sectType.ContainsKey(IRGCO)))
                     {
-                        dic0.Add(IRGCO, "GPGBOX");
+                        sectType.Add(IRGCO, "GPGBOX");
                     }
                     double[] v = new double[IDIM];
                     for (int i = 0; i < IDIM; i++)
                     {
                         v[i] = dataVar[i];
                     }
-                    if (!(dic1.ContainsKey(IRGCO)))
+                    if (!(sectSize.ContainsKey(IRGCO)))
                     {
-                        dic1.Add(IRGCO, v);
+                        sectSize.Add(IRGCO, v);
                     }
                 }
             }
@@ -3232,16 +3232,16 @@ namespace SINReadAndProcessing
             for (int i = 1; i <= numSections; i++)
             {
                 model.ReadText("TDSECT  ", new long[] { i }, out string name);
-                var list7 = model.ReadData("TDSECT  ", new long[] { i });
-                if (list7.Count > 0)
+                var list = model.ReadData("TDSECT  ", new long[] { i });
+                if (list.Count > 0)
                 {
-                    double[] dataV = list7[0].Data;
+                    double[] dataV = list[0].Data;
                     int index1 = (int)dataV[0];
-                    // The second index links the name to a section id in dic0 and dic1.
+                    // The second index links the name to a section id in sectType and sectSize.
                     int index2 = (int)dataV[1];// Second index of GPIPE
-                    if (!(dic2.ContainsKey(index2)))
+                    if (!(sectName.ContainsKey(index2)))
                     {
-                        dic2.Add(index2, name);
+                        sectName.Add(index2, name);
                     }
                 }
             }
