@@ -609,12 +609,12 @@ namespace SINReadAndProcessing
             // Point blocks 1, 2 and 3 become columns 0, 1 and 2 of the result. PrintMemberForces
             // prints column 0 as the first end, column 1 as the midpoint and column 2 as the
             // second end, so the element must have at least three blocks.
-            double[] dz;
-            Points.TryGetValue(1, out dz);
-            double[] dx;
-            Points.TryGetValue(2, out dx);
-            double[] dy;
-            Points.TryGetValue(3, out dy);
+            double[] end1;
+            Points.TryGetValue(1, out end1);
+            double[] midpoint;
+            Points.TryGetValue(2, out midpoint);
+            double[] end2;
+            Points.TryGetValue(3, out end2);
 
             // retval is never changed after it is set to 0, so only the 6-value branch runs. The
             // 12-value branch is left for a layout with twelve values per point.
@@ -623,9 +623,9 @@ namespace SINReadAndProcessing
                 double[,] LL = new double[6, 3];
                 for (int i = 0; i < 6; i++)
                 {
-                    LL[i, 0] = dz[i];
-                    LL[i, 1] = dx[i];
-                    LL[i, 2] = dy[i];
+                    LL[i, 0] = end1[i];
+                    LL[i, 1] = midpoint[i];
+                    LL[i, 2] = end2[i];
                 }
                 return LL;
             }
@@ -634,9 +634,9 @@ namespace SINReadAndProcessing
                 double[,] LL = new double[12, 3];
                 for (int i = 0; i < 12; i++)
                 {
-                    LL[i, 0] = dz[i];
-                    LL[i, 1] = dx[i];
-                    LL[i, 2] = dy[i];
+                    LL[i, 0] = end1[i];
+                    LL[i, 1] = midpoint[i];
+                    LL[i, 2] = end2[i];
                 }
                 return LL;
             }
@@ -702,21 +702,21 @@ namespace SINReadAndProcessing
                 }
             }
 
-            double[] dz;
-            Points.TryGetValue(1, out dz);
-            double[] dx;
-            Points.TryGetValue(2, out dx);
-            double[] dy;
-            Points.TryGetValue(3, out dy);
+            double[] end1;
+            Points.TryGetValue(1, out end1);
+            double[] midpoint;
+            Points.TryGetValue(2, out midpoint);
+            double[] end2;
+            Points.TryGetValue(3, out end2);
 
             if (retval == 0)
             {
                 double[,] LL = new double[6, 3];
                 for (int i = 0; i < 6; i++)
                 {
-                    LL[i, 0] = dz[i];
-                    LL[i, 1] = dx[i];
-                    LL[i, 2] = dy[i];
+                    LL[i, 0] = end1[i];
+                    LL[i, 1] = midpoint[i];
+                    LL[i, 2] = end2[i];
                 }
                 return LL;
             }
@@ -725,9 +725,9 @@ namespace SINReadAndProcessing
                 double[,] LL = new double[12, 3];
                 for (int i = 0; i < 12; i++)
                 {
-                    LL[i, 0] = dz[i];
-                    LL[i, 1] = dx[i];
-                    LL[i, 2] = dy[i];
+                    LL[i, 0] = end1[i];
+                    LL[i, 1] = midpoint[i];
+                    LL[i, 2] = end2[i];
                 }
                 return LL;
             }

@@ -1513,8 +1513,8 @@ namespace SINReadAndProcessing
                     }
 
                     List<ISifData> valuesRDRESCMB = new List<ISifData>();
-                    ISifData v_newRBLODCMB = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RDRESCMB", arr_RDRESCMB);
-                    valuesRDRESCMB.Add(v_newRBLODCMB);
+                    ISifData v_newRDRESCMB = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RDRESCMB", arr_RDRESCMB);
+                    valuesRDRESCMB.Add(v_newRDRESCMB);
 
                     // The index uses -1 for the second and third parts, so only one record per
                     // ires is possible. Adding a second record with the same ires throws.
@@ -1569,11 +1569,11 @@ namespace SINReadAndProcessing
                     ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
                     double[] values_new = new double[] { 4, ires, 0, 0 };
                     List<string> stringse = new List<string> { resultcasename };
-                    List<ISifData> valuesRDRESREFnew = new List<ISifData>();
-                    ISifData v_newRDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("TDRESREF", values_new, stringse);
-                    valuesRDRESREFnew.Add(v_newRDRESREF);
+                    List<ISifData> valuesTDRESREFnew = new List<ISifData>();
+                    ISifData v_newTDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("TDRESREF", values_new, stringse);
+                    valuesTDRESREFnew.Add(v_newTDRESREF);
 
-                    sif_TDRESREF.Add(index_new, valuesRDRESREFnew);
+                    sif_TDRESREF.Add(index_new, valuesTDRESREFnew);
 
                     sif_data["TDRESREF"] = sif_TDRESREF;
                     lastTDRESREF = ires;
@@ -1587,13 +1587,13 @@ namespace SINReadAndProcessing
                     ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
                     double[] values_new = new double[] { 4, ires, 0, 0 };
                     List<string> stringse = new List<string> { resultcasename };
-                    List<ISifData> valuesRDRESREFnew = new List<ISifData>();
-                    ISifData v_newRDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("TDRESREF", values_new, stringse);
-                    valuesRDRESREFnew.Add(v_newRDRESREF);
-                    SortedDictionary<ISifIndex, List<ISifData>> sif_RDRESREFnew = new SortedDictionary<ISifIndex, List<ISifData>>();
-                    sif_RDRESREFnew.Add(index_new, valuesRDRESREFnew);
+                    List<ISifData> valuesTDRESREFnew = new List<ISifData>();
+                    ISifData v_newTDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("TDRESREF", values_new, stringse);
+                    valuesTDRESREFnew.Add(v_newTDRESREF);
+                    SortedDictionary<ISifIndex, List<ISifData>> sif_TDRESREFnew = new SortedDictionary<ISifIndex, List<ISifData>>();
+                    sif_TDRESREFnew.Add(index_new, valuesTDRESREFnew);
 
-                    sif_data.Add("TDRESREF", sif_RDRESREFnew);
+                    sif_data.Add("TDRESREF", sif_TDRESREFnew);
                     lastTDRESREF = ires;
                 }
 
@@ -1618,10 +1618,10 @@ namespace SINReadAndProcessing
                     Max_RVFORCES = max_RVFORCES; // the body of RVFORCES may not be sorted after convertation, so need to get the Max index of RVFORCES instead of the toc file!
                     // Records come only from elements listed in GELMNT1. Element number is at data
                     // index 2. Elements with no force entry are skipped.
-                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_ESLNK))
+                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
                     {
-                        count_charForce = sif_ESLNK.Count;
-                        foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_ESLNK)
+                        count_charForce = sif_GELMNT1.Count;
+                        foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_GELMNT1)
                         {
                             ISifIndex k_n = k1.Key;
                             List<ISifData> v_n = k1.Value;
@@ -1669,10 +1669,10 @@ namespace SINReadAndProcessing
                 else // create a new sif_data "RVFORCES"
                 {
                     SortedDictionary<ISifIndex, List<ISifData>> sif_RVFORCES1 = new SortedDictionary<ISifIndex, List<ISifData>>();
-                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_ESLNK))
+                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
                     {
-                        count_charForce = sif_ESLNK.Count;
-                        foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_ESLNK)
+                        count_charForce = sif_GELMNT1.Count;
+                        foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_GELMNT1)
                         {
                             ISifIndex k_n = k1.Key;
                             List<ISifData> v_n = k1.Value;

@@ -139,14 +139,14 @@ namespace SINReadAndProcessing
                 string lcPrcsed = lcname.Trim();
                 // Names are trimmed and stored upper-case, so name lookups must use the
                 // upper-cased form. When two entries share a name, the first index wins.
-                string lowercaseName = lcPrcsed.ToUpper();
-                if (!(ConsNameToId.ContainsKey(lowercaseName)))
+                string uppercaseName = lcPrcsed.ToUpper();
+                if (!(ConsNameToId.ContainsKey(uppercaseName)))
                 {
-                    ConsNameToId.Add(new KeyValuePair<string, int>(lowercaseName, i));
+                    ConsNameToId.Add(new KeyValuePair<string, int>(uppercaseName, i));
                 }
                 if (!(ConsId_Name.ContainsKey(i)))
                 {
-                    ConsId_Name.Add(new KeyValuePair<int, string>(i, lowercaseName));
+                    ConsId_Name.Add(new KeyValuePair<int, string>(i, uppercaseName));
                 }
 
             }
@@ -515,18 +515,18 @@ namespace SINReadAndProcessing
             foreach (var data in listOfRVFORCES)
             {
                 var dataVar = data.Data;
-                int ELNO = (int)dataVar[1];
-                int iloc = (int)dataVar[2];
+                int IRES = (int)dataVar[1];
+                int IELNO = (int)dataVar[2];
                 int iresType = (int)dataVar[3];
                 int nst = (int)dataVar[4];
                 int a = 5;
 
-                ElementForces eclement;
-                if (eforce.TryGetValue(ELNO, out eclement))
+                ElementForces caseForces;
+                if (eforce.TryGetValue(IRES, out caseForces))
                 {
-                    IDictionary<int, double[,]> pos_force = eclement.EndForces;
+                    IDictionary<int, double[,]> pos_force = caseForces.EndForces;
                     double[,] force;
-                    if (pos_force.TryGetValue(iloc, out force))
+                    if (pos_force.TryGetValue(IELNO, out force))
                     {
                         // Fills three columns, one per point, with six components each, taken from
                         // consecutive blocks of 6 starting at field 5.
@@ -1035,8 +1035,8 @@ namespace SINReadAndProcessing
                                              ref Dictionary<int, double[,]> maximum_BSLD,
                                              ref Dictionary<int, FEModel> femodels)
         {
-            StaticAnalysis cumalitiveSIN = new StaticAnalysis();
-            cumalitiveSIN.GetSimulationResults(Folderpath, filename, fileIndex,MemberSelected, start, logFile, 
+            StaticAnalysis cumulativeSIN = new StaticAnalysis();
+            cumulativeSIN.GetSimulationResults(Folderpath, filename, fileIndex,MemberSelected, start, logFile, 
                                                ref maximum_forces, ref values_forces, ref values_BSLD,
                                                ref maximum_BSLD,ref femodels);
 
