@@ -258,20 +258,20 @@ namespace SINReadAndProcessing
                 // argument positions must exist, or indexing throws.
                 if (commandWords[0] == "SELECT")
                 {
-                    if ((commandWords[1]) == "EARTHQUAKE-CHECK-TYPE")
+                    if (commandWords[1] == "EARTHQUAKE-CHECK-TYPE")
                     {
-                        if ((commandWords[2]) == "SRSS")
+                        if (commandWords[2] == "SRSS")
                         {
                             ModalCombinationMethod = "SRSS";
                             ModalCombinationType = "FORCE";
                         }
-                        else if ((commandWords[2]) == "CQC")
+                        else if (commandWords[2] == "CQC")
                         {
                             ModalCombinationMethod = "CQC";
                             ModalCombinationType = "FORCE";
                         }
                     }
-                    else if ((commandWords[1]) == "MODE-SHAPE")
+                    else if (commandWords[1] == "MODE-SHAPE")
                     {
                         if ((commandWords[2] == "ONLY") || (commandWords[2] == "INCLUDE"))
                         {
@@ -289,9 +289,9 @@ namespace SINReadAndProcessing
                             }
                         }
                     }
-                    else if ((commandWords[1]) == "MEMBERS")
+                    else if (commandWords[1] == "MEMBERS")
                     {
-                        if ((commandWords[2]) == "EXCLUDE")
+                        if (commandWords[2] == "EXCLUDE")
                         {
                             // EXCLUDE only fills SkippedElements and leaves AllMembers unchanged.
                             for (int i = 3; i < commandWords.Count; i++)
@@ -311,7 +311,7 @@ namespace SINReadAndProcessing
                             }
                         }
                     }
-                    else if ((commandWords[1]) == "LOAD-CASE")
+                    else if (commandWords[1] == "LOAD-CASE")
                     {
                         if ((commandWords[2] == "INCLUDE") || (commandWords[2] == "ONLY"))
                         {

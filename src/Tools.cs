@@ -41,7 +41,7 @@ namespace SINReadAndProcessing
                 result = Folder+tmp;
             }
             else {
-                result = Folder + @"\" + tmp; ;
+                result = Folder + @"\" + tmp;
             }
             return result;
         }
@@ -337,10 +337,10 @@ namespace SINReadAndProcessing
                     int ifmt = (int)dataVar[8];
                     // icord packs three counts as zzyyxx. For example, icord = 20301 gives nz = 2,
                     // ny = 3 and nx = 1.
-                    int nz = (int)(icord / 10000);
-                    int ny = (int)((icord % 10000) / 100);
-                    int nx = (int)icord % 100;
-                    int s = (int)(9 + nx * ny * nz + 3 * inod);
+                    int nz = icord / 10000;
+                    int ny = (icord % 10000) / 100;
+                    int nx = icord % 100;
+                    int s = 9 + nx * ny * nz + 3 * inod;
                     for (int iz = 1, ibased = 0; iz <= nz; iz++)
                     {
                         for (int iy = 1; iy <= ny; iy++)
@@ -418,9 +418,9 @@ namespace SINReadAndProcessing
                     int icord = (int)dataVar[6];
                     int init = (int)dataVar[7];
                     int ifmt = (int)dataVar[8];
-                    int nz = (int)(icord / 10000);
-                    int ny = (int)((icord % 10000) / 100);
-                    int nx = (int)icord % 100;
+                    int nz = icord / 10000;
+                    int ny = (icord % 10000) / 100;
+                    int nx = icord % 100;
                     int ibased = 0;
                     for (int iz = 1; iz <= nz; iz++)
                     {
@@ -448,7 +448,7 @@ namespace SINReadAndProcessing
                     // The direction cosines follow the grid and point block. The loop below reads
                     // dataVar[s+1] to dataVar[s+9], and the -1 here offsets the loop's 1-based
                     // index.
-                    int s = (int)(9 + nx * ny * nz + 3 * inod -1);
+                    int s = 9 + nx * ny * nz + 3 * inod -1;
                     // When ifmt is zero or negative, the element keeps an all-zero cosine array.
                     if (ifmt>0)
                     {
