@@ -473,10 +473,9 @@ namespace SINReadAndProcessing
                     }
                     var TMPAllBeamEndForces = GetALLElementForcesofResultcase(IRESIndex);
                     var resultforces = new ElementForces(resultcaseName, TMPAllBeamEndForces);
-                    var index = resultcaseName;
-                    if (!BeamEndForces.ContainsKey(index))
+                    if (!BeamEndForces.ContainsKey(resultcaseName))
                     {
-                        BeamEndForces.Add(index, resultforces);
+                        BeamEndForces.Add(resultcaseName, resultforces);
                     }
 
                 }
@@ -493,10 +492,9 @@ namespace SINReadAndProcessing
                     var resultcaseName = "RES_" + MIRES.ToString();
 
                     var resultforces = new ElementForces(resultcaseName, TMPAllBeamEndForces);
-                    var index = resultcaseName;
-                    if (!BeamEndForces.ContainsKey(index))
+                    if (!BeamEndForces.ContainsKey(resultcaseName))
                     {
-                        BeamEndForces.Add(index, resultforces);
+                        BeamEndForces.Add(resultcaseName, resultforces);
                     }
                 }
             }
@@ -547,10 +545,9 @@ namespace SINReadAndProcessing
                 var resultforces = new ElementForces(resultcaseName, MELForces);
                 resultforces.IRES = MIRES;
 
-                var index = MIRES;
-                if (!Beam15Forces.ContainsKey(index))
+                if (!Beam15Forces.ContainsKey(MIRES))
                 {
-                    Beam15Forces.Add(index, resultforces);
+                    Beam15Forces.Add(MIRES, resultforces);
                 }
             }
 
@@ -655,10 +652,7 @@ namespace SINReadAndProcessing
         //直接读取
         public double[,] GetOneElementEndForces(int IELNO, int IRES)
         {
-            long MIRES = IRES;
-            long IELNO1 = IELNO;
-            var value1 = _model.ReadExt("RVFORCES", MIRES, IELNO1);
-            var len1 = value1.Length;
+            var value1 = _model.ReadExt("RVFORCES", IRES, IELNO);
 
             Dictionary<int, double[]> rdpoints = new Dictionary<int, double[]>();
             int nip = 0;
@@ -737,10 +731,8 @@ namespace SINReadAndProcessing
         {
             var LLOADS = new List<double[]>();
 
-            long MIRES = IRES;
-            long IELNO1 = IELNO;
 
-            var value1 = _model.ReadExt("BELOAD1 ", MIRES, IELNO1);
+            var value1 = _model.ReadExt("BELOAD1 ", IRES, IELNO);
             var valuelen = value1.Length;
 
             if (valuelen > 0)
@@ -794,10 +786,9 @@ namespace SINReadAndProcessing
                     dd[i, 1] = valuesoflintot[i, 1];
                     dd[i, 2] = valuesoflintot[i, 2];
                 }
-                var index = IELNO;
-                if (!RVFORCES.ContainsKey(index))
+                if (!RVFORCES.ContainsKey(IELNO))
                 {
-                    RVFORCES.Add(index, dd);
+                    RVFORCES.Add(IELNO, dd);
                 }
             }
 
@@ -1214,11 +1205,10 @@ namespace SINReadAndProcessing
             {
                 var mEID = ri.Key;
                 var mNID = ri.Value;
-                var mNode = mNID;
                 var dd = new List<int>();
-                if (!Beams_at_Node.ContainsKey(mNode))
+                if (!Beams_at_Node.ContainsKey(mNID))
                 {
-                    Beams_at_Node.Add(mNode, dd);
+                    Beams_at_Node.Add(mNID, dd);
                 }
             }
             //iterate over global elements

@@ -245,7 +245,6 @@ namespace SINReadAndProcessing
             if (file.Exists)
             {
                 int missing = 0;
-                string fileNameAndEXT = fileName;
                 // The temporary folder holds the reader's converted files. It is deleted after
                 // the using block has disposed the reader, also when an exception escapes.
                 var tempFolder = Tools.GetTmpFolderName(inputFolder, "_mod_tmp");
@@ -256,7 +255,7 @@ namespace SINReadAndProcessing
 
                 try
                 {
-                    using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempFolder, fileNameAndEXT))
+                    using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempFolder, fileName))
                     {
                         // Any missing item reported by CreateModel leaves the result at default, with
                         // both dictionaries null.
@@ -396,14 +395,13 @@ namespace SINReadAndProcessing
             FileInfo fileAdapter = new FileInfo(fileName);
             if (fileAdapter.Exists)//Check the file
             {
-                string fileNameAndEXT = fileName;
 
                 var tempPath = Tools.GetTmpFolderName(Folder, "_DAT_tmp");
 
                 // Create a directory on the file system to store the converted and processed data files
                 Directory.CreateDirectory(tempPath);
 
-                using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempPath, fileNameAndEXT))
+                using (ISifDataReader sifModelFileAdapter = SesamDataFactory.CreateReader(tempPath, fileName))
                 {
                     // The temporary folder is created first because the reader writes its
                     // converted data there.

@@ -34,7 +34,6 @@ namespace SINReadAndProcessing
         public int OpenSifModel(string Folder, string FullFileName)
         {
             int err = 0;
-            string SiFilename = FullFileName;
             //create a temporary folder to avoid mutiple-reading from the same sifffile 
             string tmpFolder = Tools.GetTmpFolderName(Folder, Path.GetRandomFileName() + "_sta_tmp");
             logFile.WriteLine("\nFolder       " + Folder);
@@ -44,7 +43,7 @@ namespace SINReadAndProcessing
             //copy file into the temp file, so that the source file is not affected
             try
             {
-                using (ISifDataReader reader = SesamDataFactory.CreateReader(tmpFolder, SiFilename))
+                using (ISifDataReader reader = SesamDataFactory.CreateReader(tmpFolder, FullFileName))
                 {
                     err = reader.CreateModel();
                     if (err != 0 || reader == null)
@@ -232,11 +231,10 @@ namespace SINReadAndProcessing
 
 
                     double[,] result = combine_ElementForce(eltforce, eltforce_eqk, eqkcombtype.Trim());
-                    int key = ielno;
                     // GELMT keys are unique, so this guard only keeps Add from throwing.
-                    if (!Newresults.ContainsKey(key))
+                    if (!Newresults.ContainsKey(ielno))
                     {
-                        Newresults.Add(key, result);
+                        Newresults.Add(ielno, result);
                     }
                 }
 
@@ -482,7 +480,7 @@ namespace SINReadAndProcessing
 
                         for (int i = 1; i <= 6; i++)
                         {
-                            double maxValue, minValue, sqrValue1, sqrValue2, absValue, atXStart;
+                            double maxValue, minValue, sqrValue1, sqrValue2, atXStart;
                             switch (i)
                             {
                                 case 1: // max tension
@@ -614,7 +612,7 @@ namespace SINReadAndProcessing
                                 //ForceComponents[i, j]:  0 Start tension (+); 1 Start Shear Out;    2 Start Shear In;  3 Mx;  4 My;  5 Mz;  6 bm;
                                 for (int i = 1; i <= 6; i++)
                                 {
-                                    double maxValue1, minValue1, sqrValue1, sqrValue2, absValue, atXStart;
+                                    double maxValue1, minValue1, sqrValue1, sqrValue2, atXStart;
                                     switch (i)
                                     {
                                         case 1: // max tension
@@ -687,7 +685,7 @@ namespace SINReadAndProcessing
 
                                     for (int i = 1; i <= 6; i++)
                                     {
-                                        double maxValue, minValue, sqrValue1, sqrValue2, absValue, atXStart;
+                                        double maxValue, minValue, sqrValue1, sqrValue2, atXStart;
                                         switch (i)
                                         {
                                             case 1: // max tension
@@ -1400,8 +1398,7 @@ namespace SINReadAndProcessing
                     ires = max_RDRESREF + 1;
                     int jres = -1;
                     int kres = -1;
-                    int[] indexContents_new = new int[] { ires, jres, kres };
-                    ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
+                    ISifIndex index_new = SifIndexFactory.Create(ires, jres, kres);
                     double[] values_new = new double[] { 10, ires, 1, ires, 0, 0, 1, 10, ires, 0 };
                     List<ISifData> valuesRDRESREFnew = new List<ISifData>();
                     ISifData v_newRDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RDRESREF", values_new);
@@ -1417,8 +1414,7 @@ namespace SINReadAndProcessing
                     ires = 1;
                     int jres = -1;
                     int kres = -1;
-                    int[] indexContents_new = new int[] { ires, jres, kres };
-                    ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
+                    ISifIndex index_new = SifIndexFactory.Create(ires, jres, kres);
                     double[] values_new = new double[] { 10, ires, 1, ires, 0, 0, 1, 10, ires, 0 };
                     List<ISifData> valuesRDRESREFnew = new List<ISifData>();
                     ISifData v_newRDRESREF = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RDRESREF", values_new);
@@ -1565,8 +1561,7 @@ namespace SINReadAndProcessing
                     ires = max_TDRESREF + 1;
                     int jres = -1;
                     int kres = -1;
-                    int[] indexContents_new = new int[] { ires, jres, kres };
-                    ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
+                    ISifIndex index_new = SifIndexFactory.Create(ires, jres, kres);
                     double[] values_new = new double[] { 4, ires, 0, 0 };
                     List<string> stringse = new List<string> { resultcasename };
                     List<ISifData> valuesTDRESREFnew = new List<ISifData>();
@@ -1583,8 +1578,7 @@ namespace SINReadAndProcessing
                     ires = 1;
                     int jres = -1;
                     int kres = -1;
-                    int[] indexContents_new = new int[] { ires, jres, kres };
-                    ISifIndex index_new = SifIndexFactory.Create(indexContents_new[0], indexContents_new[1], indexContents_new[2]);
+                    ISifIndex index_new = SifIndexFactory.Create(ires, jres, kres);
                     double[] values_new = new double[] { 4, ires, 0, 0 };
                     List<string> stringse = new List<string> { resultcasename };
                     List<ISifData> valuesTDRESREFnew = new List<ISifData>();
@@ -1630,10 +1624,8 @@ namespace SINReadAndProcessing
                             if (allforces_Type15.TryGetValue(ielno, out double[] tmpvalue))
                             {
                                 ngelmt += 1;
-                                int kresult = ielno;
                                 int lresult = -1;
-                                int[] indexContents_RVFORCES = new int[] { ires, kresult, lresult };
-                                ISifIndex index_RVFORCES = SifIndexFactory.Create(indexContents_RVFORCES[0], indexContents_RVFORCES[1], indexContents_RVFORCES[2]);
+                                ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
                                 ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue);
                                 valuesRVFORCES.Add(v_RVFORCES);
@@ -1643,10 +1635,8 @@ namespace SINReadAndProcessing
                             else if (allforces_Type1.TryGetValue(ielno, out double[] tmpvalue1))
                             {
                                 ngelmt += 1;
-                                int kresult = ielno;
                                 int lresult = -1;
-                                int[] indexContents_RVFORCES = new int[] { ires, kresult, lresult };
-                                ISifIndex index_RVFORCES = SifIndexFactory.Create(indexContents_RVFORCES[0], indexContents_RVFORCES[1], indexContents_RVFORCES[2]);
+                                ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
                                 ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue1);
 
@@ -1681,10 +1671,8 @@ namespace SINReadAndProcessing
                             if (allforces_Type15.TryGetValue(ielno, out double[] tmpvalue))
                             {
                                 ngelmt += 1;
-                                int kresult = ielno;
                                 int lresult = -1;
-                                int[] indexContents_RVFORCES = new int[] { ires, kresult, lresult };
-                                ISifIndex index_RVFORCES = SifIndexFactory.Create(indexContents_RVFORCES[0], indexContents_RVFORCES[1], indexContents_RVFORCES[2]);
+                                ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
                                 ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue);
                                 valuesRVFORCES.Add(v_RVFORCES);
@@ -1693,10 +1681,8 @@ namespace SINReadAndProcessing
                             else if (allforces_Type1.TryGetValue(ielno, out double[] tmpvalue1))
                             {
                                 ngelmt += 1;
-                                int kresult = ielno;
                                 int lresult = -1;
-                                int[] indexContents_RVFORCES = new int[] { ires, kresult, lresult };
-                                ISifIndex index_RVFORCES = SifIndexFactory.Create(indexContents_RVFORCES[0], indexContents_RVFORCES[1], indexContents_RVFORCES[2]);
+                                ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
                                 ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue1);
                                 valuesRVFORCES.Add(v_RVFORCES);
@@ -1843,10 +1829,9 @@ namespace SINReadAndProcessing
                     if (CharElmtForce.TryGetValue(ielno, out charF) )
                     {
                         double[,] result = combine_ElementForce(eltforce, charF, "LINEAR");
-                        int key = ielno;
-                        if (!Newresults.ContainsKey(key))
+                        if (!Newresults.ContainsKey(ielno))
                         {
-                            Newresults.Add(key, eltforce);
+                            Newresults.Add(ielno, eltforce);
                         }
                     }
                 }
@@ -1897,10 +1882,9 @@ namespace SINReadAndProcessing
                             int axl = tmpItem[0];  //use the original axl!
                             int bcond = tmpItem[1];
                             double[] vals = Tools.ConvertFORCEStoData(IRES, ielno, axt, eltype, axl, bcond, tmpvalue);
-                            int key = ielno;
-                            if (!resultsC.ContainsKey(key))
+                            if (!resultsC.ContainsKey(ielno))
                             {
-                                resultsC.Add(key, vals);
+                                resultsC.Add(ielno, vals);
                             }
                         }
                         else
@@ -1919,10 +1903,9 @@ namespace SINReadAndProcessing
                                 vals[ibuf + j] = 0;
                             }
 
-                            int key = ielno;
-                            if (!resultsC.ContainsKey(key))
+                            if (!resultsC.ContainsKey(ielno))
                             {
-                                resultsC.Add(key, vals);
+                                resultsC.Add(ielno, vals);
                             }
                         }
                     }
@@ -1974,10 +1957,9 @@ namespace SINReadAndProcessing
                         vals[5 + i] = 0;
                     }
 
-                    int key = ielno;
-                    if (!resultsC.ContainsKey(key))
+                    if (!resultsC.ContainsKey(ielno))
                     {
-                        resultsC.Add(key, vals);
+                        resultsC.Add(ielno, vals);
                     }
 
                 }

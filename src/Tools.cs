@@ -205,11 +205,10 @@ namespace SINReadAndProcessing
                 int inodind = (int)dataVar[1];
                 int ictyp = (int)dataVar[2];
                 int NORICNOD = (int)dataVar[3];
-                int mNode = inodind;
                 // Make sure not to add nodes twice
-                if (!(NodeMap.ContainsKey(mNode)))
+                if (!(NodeMap.ContainsKey(inodind)))
                 {
-                    NodeMap.Add(new KeyValuePair<int, int>(mNode, ictyp));
+                    NodeMap.Add(new KeyValuePair<int, int>(inodind, ictyp));
                 }
             }
             return NodeMap;
@@ -225,15 +224,14 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int KMESHTYP = (int)dataVar[0];
                 int inodind = (int)dataVar[1];
-                int mNode = inodind;
                 double[] XYZ = new double[3];
                 XYZ[0] = dataVar[2];
                 XYZ[1] = dataVar[3];
                 XYZ[2] = dataVar[4];
                 // Make sure not to add nodes twice
-                if (!(NodeXYZ.ContainsKey(mNode)))
+                if (!(NodeXYZ.ContainsKey(inodind)))
                 {
-                    NodeXYZ.Add(new KeyValuePair<int, double[]>(mNode, XYZ));
+                    NodeXYZ.Add(new KeyValuePair<int, double[]>(inodind, XYZ));
                 }
             }
             return NodeXYZ;
@@ -252,10 +250,9 @@ namespace SINReadAndProcessing
                 int ISUPEL = (int)dataVar[2];
                 int[] bnd = { ISUPEL, (int)dataVar[3], (int)dataVar[4], (int)dataVar[5], (int)dataVar[6], (int)dataVar[7], (int)dataVar[8] };
 
-                int mNode = inodind;
-                if (!(BND.ContainsKey(mNode)))
+                if (!(BND.ContainsKey(inodind)))
                 {
-                    BND.Add(new KeyValuePair<int, int[]>(mNode, bnd));
+                    BND.Add(new KeyValuePair<int, int[]>(inodind, bnd));
                 }
             }
             return BND;
@@ -488,7 +485,6 @@ namespace SINReadAndProcessing
                 {
                     ifound = 1;
                     var dataVar = data.Data;
-                    ifound = 1;
 
                     int ic = 5;
                     // A real result has 6 components per point. A complex result has 12: real and
@@ -593,7 +589,6 @@ namespace SINReadAndProcessing
                 int icomb = (int)dataVar[1];
                 int icalc = (int)dataVar[2];
                 int num = (int)dataVar[3];
-                int key = icomb;
                 double[,] LC = new double[3, num];
                 for(int i = 1; i <= num; i++)
                 {
@@ -606,9 +601,9 @@ namespace SINReadAndProcessing
                         j++;
                     }
                 }
-                if (!(RBLODCMB.ContainsKey(key)))
+                if (!(RBLODCMB.ContainsKey(icomb)))
                 {
-                    RBLODCMB.Add(new KeyValuePair<int, double[,]>(key, LC));
+                    RBLODCMB.Add(new KeyValuePair<int, double[,]>(icomb, LC));
                 }
             }
             return RBLODCMB;
@@ -627,15 +622,14 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int nterm = (int)dataVar[0];
                 int NCMB = (int)dataVar[1];
-                int mkey = NCMB;
                 double[] NLCF = new double[nterm];
                 for (int k = 0; k < nterm; k++)
                 {
                     NLCF[k] = dataVar[k];
                 }
-                if (!(RDRESCMB.ContainsKey(mkey)))
+                if (!(RDRESCMB.ContainsKey(NCMB)))
                 {
-                    RDRESCMB.Add(new KeyValuePair<int, double[]>(mkey, NLCF));
+                    RDRESCMB.Add(new KeyValuePair<int, double[]>(NCMB, NLCF));
                 }
             }
             return RDRESCMB;
@@ -698,14 +692,13 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int iserek = (int)dataVar[0];
                 int IGUNIVEC = (int)dataVar[1];
-                int mkey = IGUNIVEC;
                 double[] VEC = new double[3];
                 VEC[0] = dataVar[2];
                 VEC[1] = dataVar[3];
                 VEC[2] = dataVar[4];
-                if (!(gunivec.ContainsKey(mkey)))
+                if (!(gunivec.ContainsKey(IGUNIVEC)))
                 {
-                    gunivec.Add(new KeyValuePair<int, double[]>(mkey, VEC));
+                    gunivec.Add(new KeyValuePair<int, double[]>(IGUNIVEC, VEC));
                 }
             }
             return gunivec;
@@ -908,7 +901,6 @@ namespace SINReadAndProcessing
             double[,] CoordSys = new double[3, 3];
             double[] vecIJ=new double[3];
             double[] vecIK = new double[3];
-            double[] temp;
 
             // Compute the IJ and IK vectors
             for (int i = 0; i < 3; i++)
@@ -941,8 +933,6 @@ namespace SINReadAndProcessing
                 CoordSys[i, 2]= cp_XY[i];
             }
 
-            // The transformed point is not used. Only CoordSys is returned.
-            temp = vecTransform(CoordSys, PtOne, 3, 3);
             return (CoordSys);
         }
 
@@ -1262,7 +1252,6 @@ namespace SINReadAndProcessing
                 // extra scalar data var[7], [8]
                 if (typca == 1) // igseres.EQ.1)THEN
                 {
-                    int key = numLC;
                     for (int k = 1; k <= numScalars; k += 1)
                     {
                         // Each scalar entry is read as a (type, index, value) triple starting just
@@ -1272,9 +1261,9 @@ namespace SINReadAndProcessing
                         double val = dataVar[3 * k + 6];
                         if (sindex == 1)
                         {
-                            if (!(ResFreqs.ContainsKey(key)))
+                            if (!(ResFreqs.ContainsKey(numLC)))
                             {
-                                ResFreqs.Add((new KeyValuePair<int, double>(key, val)));
+                                ResFreqs.Add((new KeyValuePair<int, double>(numLC, val)));
                             }
                         }
 
@@ -1306,10 +1295,9 @@ namespace SINReadAndProcessing
                 // extra scalar data var[7], [8]
                 if (typca == 1) 
                 {
-                    int key = numLC;
-                    if (!(ModeIREs.ContainsKey(key)))
+                    if (!(ModeIREs.ContainsKey(numLC)))
                     {
-                        ModeIREs.Add((new KeyValuePair<int, int>(key, ires)));
+                        ModeIREs.Add((new KeyValuePair<int, int>(numLC, ires)));
                     }
                     numLC++;
                 }
@@ -1486,15 +1474,14 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int mID = (int)dataVar[1];
                 int dataDim = (int)dataVar[0];
-                int key = mID;
                 double[] dataV = new double[dataDim]; 
                 for(int i=0;i<dataDim;i++)
                 {
                     dataV[i]= dataVar[i];
                 }
-                if (!(MatDict.ContainsKey(key)))
+                if (!(MatDict.ContainsKey(mID)))
                 {
-                    MatDict.Add((new KeyValuePair<int, double[]>(key, dataV)));
+                    MatDict.Add((new KeyValuePair<int, double[]>(mID, dataV)));
                 }
             }
 
@@ -1538,10 +1525,9 @@ namespace SINReadAndProcessing
                 {
                     v[i] = dataVar[1 + i];
                 }
-                int key = icomb;
-                if(!(RDRESCombination.ContainsKey(key)))
+                if(!(RDRESCombination.ContainsKey(icomb)))
                 {
-                    RDRESCombination.Add(new KeyValuePair<int,double[]>(key,v));
+                    RDRESCombination.Add(new KeyValuePair<int,double[]>(icomb,v));
                 }
             }
             return RDRESCombination;
@@ -2499,10 +2485,9 @@ namespace SINReadAndProcessing
                     List<int> meshElement = GetElementListofConceptBeam(iscon_N, SCONCEPT, SCONMESH);
                     foreach (int elem in meshElement)
                     {
-                        int elmtid = elem;
-                        if (!ElCon.ContainsKey(elmtid))
+                        if (!ElCon.ContainsKey(elem))
                         {
-                            ElCon.Add(new KeyValuePair<int, int>(elmtid, iscon_N));
+                            ElCon.Add(new KeyValuePair<int, int>(elem, iscon_N));
                         }
                     }
                 }
@@ -2559,10 +2544,9 @@ namespace SINReadAndProcessing
                 if (ielmlip == 0)
                 {
                     List<int> meshElement = GetElementListofConceptBeam(iscon_N, SCONCEPT, SCONMESH);
-                    int scon = iscon_N ;
-                    if (!ElCon.ContainsKey(scon))
+                    if (!ElCon.ContainsKey(iscon_N))
                     {
-                        ElCon.Add(new KeyValuePair<int, List<int>>(scon, meshElement));
+                        ElCon.Add(new KeyValuePair<int, List<int>>(iscon_N, meshElement));
                     }
                 }
                 else
@@ -2666,15 +2650,14 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int nloc = (int)dataVar[0];
                 int iscon = (int)dataVar[1];
-                int mkey = iscon ;
                 double[] conc = new double[nloc];
                 for (int i = 0; i < nloc; i++)
                 {
                     conc[i] = dataVar[i];
                 }
-                if (!(SCONC.ContainsKey(mkey)))
+                if (!(SCONC.ContainsKey(iscon)))
                 {
-                    SCONC.Add(new KeyValuePair<int, double[]>(mkey, conc));
+                    SCONC.Add(new KeyValuePair<int, double[]>(iscon, conc));
                 }
             }
             return SCONC;
@@ -2691,7 +2674,6 @@ namespace SINReadAndProcessing
                 int numLoc = (int)dataVar[0];
                 int IMESH = (int)dataVar[1];
                 int nummesh = (int)dataVar[2];
-                int mkey = IMESH;
                 int[] mesh = new int[numLoc];
 
                 // ind starts at 1 so that the first element lands in mesh[2]. The count written
@@ -2712,9 +2694,9 @@ namespace SINReadAndProcessing
                     nfbe = nfbe + imeshm;
                 }
                 mesh[1] = ind - 1; // Number of elements       
-                if (!(SCONmesh.ContainsKey(mkey)))
+                if (!(SCONmesh.ContainsKey(IMESH)))
                 {
-                    SCONmesh.Add(new KeyValuePair<int, int[]>(mkey, mesh));
+                    SCONmesh.Add(new KeyValuePair<int, int[]>(IMESH, mesh));
                 }
             }
             return SCONmesh;
@@ -2734,7 +2716,6 @@ namespace SINReadAndProcessing
                 int ITYPEL = (int)dataVar[3];
                 int NOPMAIN = (int)dataVar[4];
 
-                int mELNO = IELNO;
                 int NOD = 0;
                 switch (ITYPEL)
                 {
@@ -2773,9 +2754,9 @@ namespace SINReadAndProcessing
                 }
                 // NOPMAIN
                 elmt[2 + NOD + 1] = NOPMAIN;
-                if (!(GELMT.ContainsKey(mELNO)))
+                if (!(GELMT.ContainsKey(IELNO)))
                 {
-                    GELMT.Add(new KeyValuePair<int, int[]>(mELNO, elmt));
+                    GELMT.Add(new KeyValuePair<int, int[]>(IELNO, elmt));
                 }
             }
             return GELMT;
@@ -2795,10 +2776,9 @@ namespace SINReadAndProcessing
                 int lScno = (int)dataVar[1];
                 int IELNO = (int)dataVar[2];
 
-                int mELNO = lScno;
-                if (!(ExtIntM.ContainsKey(mELNO)))
+                if (!(ExtIntM.ContainsKey(lScno)))
                 {
-                    ExtIntM.Add(new KeyValuePair<int, int>(mELNO, IELNO));
+                    ExtIntM.Add(new KeyValuePair<int, int>(lScno, IELNO));
                 }
             }
             return ExtIntM;
@@ -2817,10 +2797,9 @@ namespace SINReadAndProcessing
                 int ITYPEL = (int)dataVar[3];
                 int NOPMAIN = (int)dataVar[4];
 
-                int mELNO = IELNO;
-                if (!mapELmtITY.ContainsKey(mELNO))
+                if (!mapELmtITY.ContainsKey(IELNO))
                 {
-                    mapELmtITY.Add(new KeyValuePair <int,int> (mELNO,NOPMAIN));
+                    mapELmtITY.Add(new KeyValuePair <int,int> (IELNO,NOPMAIN));
                 }
             }
             return mapELmtITY;
@@ -2871,16 +2850,15 @@ namespace SINReadAndProcessing
                 int IECCG = (int)dataVar[11];
                 // IGU IGU - unit vector.. orientation.
                 int IGU = (int)dataVar[12];
-                int KEYID = lScno;
                 int[] elref = new int[iDim];
                 for (int i = 0; i < iDim; i++)
                 {
                     elref[i] = (int)dataVar[i];
                 }
                 // Make sure not to add elements twice
-                if (!(refelmt.ContainsKey(KEYID)))
+                if (!(refelmt.ContainsKey(lScno)))
                 {
-                    refelmt.Add(KEYID, elref);
+                    refelmt.Add(lScno, elref);
                 }
             }
             return refelmt;
@@ -2967,10 +2945,9 @@ namespace SINReadAndProcessing
                 int iDim = (int)dataVar[0];
                 int IGUVEC = (int)dataVar[1];
                 double[] ECC = { dataVar[2], dataVar[3], dataVar[4] };
-                int KEYID = IGUVEC;
-                if (!EccDict.ContainsKey(KEYID))
+                if (!EccDict.ContainsKey(IGUVEC))
                 {
-                    EccDict.Add(KEYID,ECC);     
+                    EccDict.Add(IGUVEC,ECC);     
                 }
             }
             return EccDict;
@@ -2991,10 +2968,9 @@ namespace SINReadAndProcessing
                 {
                     v[i] = dataVar[i];
                 }
-                int mkey = irbgm;
-                if (!(BGMap.ContainsKey(mkey)))
+                if (!(BGMap.ContainsKey(irbgm)))
                 {
-                    BGMap.Add(new KeyValuePair<int, double[]>(mkey, v));
+                    BGMap.Add(new KeyValuePair<int, double[]>(irbgm, v));
                 }
             }
             return BGMap;
@@ -3257,15 +3233,14 @@ namespace SINReadAndProcessing
                 var dataVar = data.Data;
                 int idim = (int)dataVar[0];
                 int imis = (int)dataVar[1];
-                int mkey = imis;
                 double[] v = new double[idim];
                 for (int i = 0; i < idim; i++)
                 {
                     v[i] = dataVar[i];
                 }
-                if (!misoMap.ContainsKey(mkey))
+                if (!misoMap.ContainsKey(imis))
                 {
-                    misoMap.Add(mkey, v);
+                    misoMap.Add(imis, v);
                 }
             }
             return misoMap;
@@ -3436,7 +3411,6 @@ namespace SINReadAndProcessing
                 {
                     while ((line = GetNextLine(sr)) != null)
                     {
-                        string[] lwords = line.Split(' '); // read words
                         var lst = line.Split(' ')
                             .Where(x => !string.IsNullOrWhiteSpace(x))
                             .ToList();
