@@ -1339,14 +1339,14 @@ namespace SINReadAndProcessing
             sif_data.Remove("RVNODACC");
             table_of_contents.Remove("RVNODVEL");
             sif_data.Remove("RVNODVEL");
-            table_of_contents.Remove("BELOAD1 ".Trim());
-            sif_data.Remove("BELOAD1 ".Trim());
-            table_of_contents.Remove("BNLOAD  ".Trim());
-            sif_data.Remove("BNLOAD  ".Trim());
-            table_of_contents.Remove("BEMASS1 ".Trim()); // only for dynamic
-            sif_data.Remove("BEMASS1 ".Trim());
-            table_of_contents.Remove("BGRAV   ".Trim());
-            sif_data.Remove("BGRAV   ".Trim());
+            table_of_contents.Remove("BELOAD1");
+            sif_data.Remove("BELOAD1");
+            table_of_contents.Remove("BNLOAD");
+            sif_data.Remove("BNLOAD");
+            table_of_contents.Remove("BEMASS1"); // only for dynamic
+            sif_data.Remove("BEMASS1");
+            table_of_contents.Remove("BGRAV");
+            sif_data.Remove("BGRAV");
 
             // Loop over load cases!  create new datatype and sif_data for eqk
             foreach (ElementForces k in newforces)
@@ -1360,7 +1360,7 @@ namespace SINReadAndProcessing
                 if (table_of_contents.TryGetValue("RDRESREF", out ITableOfContents<int> toc_RDRESREF))
                 {
                     // add RDRESREF to toc
-                    string dataType = "RDRESREF".Trim().ToUpperInvariant();
+                    string dataType = "RDRESREF";
                     // The table-of-contents count and maximum first index each grow by one per new
                     // case. These must stay in step with the records added below.
                     long count = toc_RDRESREF.Count + 1;
@@ -1373,7 +1373,7 @@ namespace SINReadAndProcessing
                 else
                 {
                     // create a Table of Content for RDRESREF
-                    string dataType = "RDRESREF".Trim().ToUpperInvariant();
+                    string dataType = "RDRESREF";
                     int count = 1;
                     int firstIndex = 1;
                     int secondIndex = 0;
@@ -1382,7 +1382,7 @@ namespace SINReadAndProcessing
                     table_of_contents.Add(dataType, newToc_RDRESREF);
                 }
 
-                if (sif_data.TryGetValue("RDRESREF".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_RDRESREF))
+                if (sif_data.TryGetValue("RDRESREF", out SortedDictionary<ISifIndex, List<ISifData>> sif_RDRESREF))
                 {
                     int max_RDRESREF = 0;
                     foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_RDRESREF)
@@ -1440,7 +1440,7 @@ namespace SINReadAndProcessing
                     if (table_of_contents.TryGetValue("RDRESCMB", out ITableOfContents<int> toc_RDRESCMB))
                     {
                         // add RDRESCMB to toc
-                        string dataType = "RDRESCMB".Trim().ToUpperInvariant();
+                        string dataType = "RDRESCMB";
                         long count = toc_RDRESCMB.Count + 1; // because  this is new  ires is the same as Count
                         int firstIndex = lastRDRESREF;// number of RDRESCMB is same as number of RDRESREF!
                         int secondIndex = toc_RDRESCMB.SecndIndex;
@@ -1451,7 +1451,7 @@ namespace SINReadAndProcessing
                     else
                     {
                         // create a Table of Content for RDRESCMB
-                        string dataType = "RDRESCMB".Trim().ToUpperInvariant();
+                        string dataType = "RDRESCMB";
                         IDataTypeTableLookUp<int> newToc_RDRESCMB = DNV.Sesam.Sif.Decoder.DataTypeTableLookUpFactory.Create<int>(dataType, 1, lastRDRESREF, -1, -1);   // important!  define the .Count 
                         logFile.WriteLine("\n RDRESCMB add: " + newToc_RDRESCMB.Count.ToString() + "  MaxIndex1 = " + newToc_RDRESCMB.FirstIndex.ToString() + "  MaxIndex2 = " + newToc_RDRESCMB.SecndIndex.ToString() + "  MaxIndex3 = " + newToc_RDRESCMB.ThirdIndex.ToString());
                         table_of_contents.Add(dataType, newToc_RDRESCMB);
@@ -1462,7 +1462,7 @@ namespace SINReadAndProcessing
                     int max_RDRESCMB1 = -1;
                     int max_RDRESCMB2 = -1;
                     int max_RDRESCMB3 = -1;
-                    if (sif_data.TryGetValue("RDRESCMB".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_RDRESCMB1))
+                    if (sif_data.TryGetValue("RDRESCMB", out SortedDictionary<ISifIndex, List<ISifData>> sif_RDRESCMB1))
                     {
                         sif_RDRESCMB = sif_RDRESCMB1;
                         foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_RDRESCMB)
@@ -1526,7 +1526,7 @@ namespace SINReadAndProcessing
                 if (table_of_contents.TryGetValue("TDRESREF", out ITableOfContents<int> toc_TDRESREF))
                 {
                     // add TDRESREF to toc
-                    string dataType = "TDRESREF".Trim().ToUpperInvariant();
+                    string dataType = "TDRESREF";
                     long count = toc_TDRESREF.Count + 1;
                     int firstIndex = toc_TDRESREF.FirstIndex + 1;
                     int secondIndex = toc_TDRESREF.SecndIndex;
@@ -1537,7 +1537,7 @@ namespace SINReadAndProcessing
                 else
                 {
                     // create a Table of Content for TDRESREF
-                    string dataType = "TDRESREF".Trim().ToUpperInvariant();
+                    string dataType = "TDRESREF";
                     int count = 1;
                     int firstIndex = 1;
                     int secondIndex = 0;
@@ -1546,7 +1546,7 @@ namespace SINReadAndProcessing
                     table_of_contents.Add(dataType, newToc_TDRESREF);
                 }
                 // add data to SIN file
-                if (sif_data.TryGetValue("TDRESREF".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_TDRESREF))
+                if (sif_data.TryGetValue("TDRESREF", out SortedDictionary<ISifIndex, List<ISifData>> sif_TDRESREF))
                 {
                     int max_TDRESREF = 0;
                     foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_TDRESREF)
@@ -1597,7 +1597,7 @@ namespace SINReadAndProcessing
                 IDictionary<int, double[]> allforces_Type1 = CreateTyp18DummyRVFORCES(ires); //  // Modify type 18 data into type 1 -- this must be the source of error for pscc ....
                 int ngelmt = 0;
                 int count_charForce = 0;
-                if (sif_data.TryGetValue("RVFORCES".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_RVFORCES)) // as an alternative : if table_of_contents -- , dt.MaxIndex1() will get max index too
+                if (sif_data.TryGetValue("RVFORCES", out SortedDictionary<ISifIndex, List<ISifData>> sif_RVFORCES)) // as an alternative : if table_of_contents -- , dt.MaxIndex1() will get max index too
                 {
                     int max_RVFORCES = 0;
                     foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_RVFORCES)
@@ -1612,7 +1612,7 @@ namespace SINReadAndProcessing
                     Max_RVFORCES = max_RVFORCES; // the body of RVFORCES may not be sorted after convertation, so need to get the Max index of RVFORCES instead of the toc file!
                     // Records come only from elements listed in GELMNT1. Element number is at data
                     // index 2. Elements with no force entry are skipped.
-                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
+                    if (sif_data.TryGetValue("GELMNT1", out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
                     {
                         count_charForce = sif_GELMNT1.Count;
                         foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_GELMNT1)
@@ -1627,7 +1627,7 @@ namespace SINReadAndProcessing
                                 int lresult = -1;
                                 ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
-                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue);
+                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES", tmpvalue);
                                 valuesRVFORCES.Add(v_RVFORCES);
 
                                 sif_RVFORCES.Add(index_RVFORCES, valuesRVFORCES);// no need to delete original records!
@@ -1638,7 +1638,7 @@ namespace SINReadAndProcessing
                                 int lresult = -1;
                                 ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
-                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue1);
+                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES", tmpvalue1);
 
                                 valuesRVFORCES.Add(v_RVFORCES);
 
@@ -1652,14 +1652,14 @@ namespace SINReadAndProcessing
                             }
                         }
 
-                        string dataType = "RVFORCES".Trim().ToUpperInvariant();
+                        string dataType = "RVFORCES";
                         sif_data[dataType] = sif_RVFORCES;
                     }
                 }
                 else // create a new sif_data "RVFORCES"
                 {
                     SortedDictionary<ISifIndex, List<ISifData>> sif_RVFORCES1 = new SortedDictionary<ISifIndex, List<ISifData>>();
-                    if (sif_data.TryGetValue("GELMNT1 ".Trim(), out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
+                    if (sif_data.TryGetValue("GELMNT1", out SortedDictionary<ISifIndex, List<ISifData>> sif_GELMNT1))
                     {
                         count_charForce = sif_GELMNT1.Count;
                         foreach (KeyValuePair<ISifIndex, List<ISifData>> k1 in sif_GELMNT1)
@@ -1674,7 +1674,7 @@ namespace SINReadAndProcessing
                                 int lresult = -1;
                                 ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
-                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue);
+                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES", tmpvalue);
                                 valuesRVFORCES.Add(v_RVFORCES);
                                 sif_RVFORCES1.Add(index_RVFORCES, valuesRVFORCES);
                             }
@@ -1684,7 +1684,7 @@ namespace SINReadAndProcessing
                                 int lresult = -1;
                                 ISifIndex index_RVFORCES = SifIndexFactory.Create(ires, ielno, lresult);
                                 List<ISifData> valuesRVFORCES = new List<ISifData>();
-                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES".Trim(), tmpvalue1);
+                                ISifData v_RVFORCES = DNV.Sesam.Sif.Decoder.SifDataFactory.Create("RVFORCES", tmpvalue1);
                                 valuesRVFORCES.Add(v_RVFORCES);
                                 sif_RVFORCES1.Add(index_RVFORCES, valuesRVFORCES);
                             }
@@ -1695,16 +1695,16 @@ namespace SINReadAndProcessing
                             }
                         }
 
-                        string dataType = "RVFORCES".Trim().ToUpperInvariant();
+                        string dataType = "RVFORCES";
                         sif_data.Add(dataType, sif_RVFORCES1);
                     }
                 }
 
                 // final check
-                if (table_of_contents.TryGetValue("RVFORCES".Trim(), out ITableOfContents<int> toc_RVFORCES))
+                if (table_of_contents.TryGetValue("RVFORCES", out ITableOfContents<int> toc_RVFORCES))
                 {
                     // if the max index is still not updated, it may lead to wrong Index 2 error, which is not caused by the reading but probably Max_index and the max value in the data.
-                    string dataType = "RVFORCES".Trim().ToUpperInvariant();
+                    string dataType = "RVFORCES";
                     int firstIndex = lastRDRESREF;
                     int secondIndex = toc_RVFORCES.SecndIndex;
                     int thirdIndex = toc_RVFORCES.ThirdIndex;
@@ -1715,7 +1715,7 @@ namespace SINReadAndProcessing
                 }
                 else
                 {
-                    string dataType = "RVFORCES".Trim().ToUpperInvariant();
+                    string dataType = "RVFORCES";
                     int firstIndex = 1;
                     int secondIndex = ngelmt;
                     int thirdIndex = 0;
